@@ -1,0 +1,54 @@
+using System;
+using UnityEngine;
+
+namespace Albetia {
+	/// <summary>
+	/// Switches between growing and shrinking the object with AlbetiaBasicAnimator.
+	/// </summary>
+	[Serializable]
+	public class ActionTriggerToggleSceneObj : ActionBaseTrigger {
+		[SerializeField]
+		private int sceneObjID;
+
+		public ActionTriggerToggleSceneObj(int sceneID) {
+			sceneObjID = sceneID;
+		}
+
+		public ActionTriggerToggleSceneObj() {
+			sceneObjID = -1;
+		}
+
+		public override void PerformAction() {
+			if (sceneObjID == -1)
+				return;
+
+			GameObject sceneObject = AlbetiaSceneManager.Instance.FindSceneObject(sceneObjID);
+
+			if (sceneObject != null) {
+				AlbetiaBasicAnimator animator = sceneObject.GetComponent<AlbetiaBasicAnimator>();
+
+				// generate one - default behaviour
+				if (animator == null) {
+					animator = sceneObject.AddComponent<AlbetiaBasicAnimator>();
+					animator.Setup();
+				}
+
+				// An inactive object gets a full scale-up from zero; an active one reverses
+				// direction from its current scale without a jump.
+				if (!sceneObject.activeInHierarchy)
+					animator.ScaleUp();
+				else
+					animator.ToggleScale();
+			}
+		}
+
+		public override ActionBaseTrigger GetInstance(AlbetiaJSON json) {
+			int id = json.GetNode("SceneObject").GetInt(-1);
+			return new ActionTriggerToggleSceneObj(id);
+		}
+
+		public override ActionBaseTrigger Copy() {
+			return new ActionTriggerToggleSceneObj(this.sceneObjID);
+		}
+	}
+}

@@ -1,0 +1,23 @@
+namespace Albetia {
+	public class SetAnimationStateAction : BaseAction {
+		private int sceneObjectID;
+		private bool isLooping;
+		private string direction;
+		private float speed;
+
+		/// <summary>
+		/// Keeps the target object, loop flag, direction text and speed for this action.
+		/// </summary>
+		public SetAnimationStateAction(AlbetiaActionGenerator.ActionHeaderEvent aEvent, float delayFactor, int sceneObjectID, bool isLooping, string direction, float speed) : base(aEvent, delayFactor)
+		{
+			this.sceneObjectID = sceneObjectID;
+			this.isLooping = isLooping;
+			this.direction = direction;
+			this.speed = speed;
+		}
+
+		protected override void OnAction ()
+		{
+		}
+	}
+}
