@@ -31,7 +31,7 @@ namespace Albetia {
 
 				if (g3djController != null) {
 					if (g3djController.IsPaused)
-						g3djController.Animate();
+						g3djController.Resume();
 				}
 
 				AlbetiaVideoController videoController = sceneObject.GetComponent<AlbetiaVideoController>();

@@ -20,6 +20,27 @@ namespace Albetia {
         }
 
         /// <summary>
+        /// Raises the event for this header's scene object to every subscriber.
+        /// </summary>
+        public void RaiseEvent(AlbetiaActionGenerator.ActionHeaderEvent headerEvent) {
+            if (onListenerCallback != null) {
+                onListenerCallback(sceneObjectDatabaseID, headerEvent);
+            }
+        }
+
+        private void Start() {
+            RaiseEvent(AlbetiaActionGenerator.ActionHeaderEvent.OnLoaded);
+        }
+
+        private void OnEnable() {
+            RaiseEvent(AlbetiaActionGenerator.ActionHeaderEvent.OnVisible);
+        }
+
+        private void OnDisable() {
+            RaiseEvent(AlbetiaActionGenerator.ActionHeaderEvent.OnInvisible);
+        }
+
+        /// <summary>
         /// Drops every subscriber at once, not only the one that registered.
         /// </summary>
         public void Clear() {

@@ -98,7 +98,7 @@ namespace Albetia
             // The trailing false asks the HTTP manager not to cache this response.
             AlbetiaHTTPManager.Instance.Request(AlbetiaAPIHelper.GetAPIURL(APIEndpointType.ARContent, databaseID), delegate (BestHTTP.HTTPResponse res, AlbetiaHTTPManager.RequestState state)
             {
-                if (state == AlbetiaHTTPManager.RequestState.FINISHED)
+                if (state == AlbetiaHTTPManager.RequestState.SUCCESS)
                 {
                     // Parsing completes through the callback, so finished runs only once the JSON
                     // is ready.
@@ -110,7 +110,7 @@ namespace Albetia
                 }
                 else
                 {
-                    // Any state other than FINISHED is treated as no data, and finished receives
+                    // Any state other than SUCCESS is treated as no data, and finished receives
                     // null.
                     progress(100);
                     finished(null);

@@ -132,6 +132,9 @@ namespace Albetia
 					state.AddAnimationState (node.gameObject, frames);
 				}
 			}
+
+			// starts the clock and the nodes at the take's first key in its direction
+			state.ResetAnimation ();
 		}
 
 		public void Pause()

@@ -251,7 +251,7 @@ namespace Albetia
 			}
 
 			foreach (var state in states) {
-				state.ResetAnimation ();
+				state.ResetAnimation (direction == AnimationDirection.BACKWARD);
 			}
 		}
 
@@ -260,8 +260,8 @@ namespace Albetia
 		}
 
 		/// <summary>
-		/// Each node state is reset before the list is dropped, and delayCounter goes back to 0 so
-		/// the delay plays again.
+		/// Each node state is reset before the list is dropped, and currentTime and delayCounter go
+		/// back to 0 so the take and its delay play again.
 		/// </summary>
 		public void Clear()
 		{
@@ -270,6 +270,7 @@ namespace Albetia
 			}
 
 			maxFrame = 0.0f;
+			currentTime = 0.0f;
 			delayCounter = 0.0f;
 
 			states.Clear ();

@@ -96,11 +96,11 @@ namespace Albetia
                 this.message.text = message;
             }
 
-            // The retry button is shown only for the ERROR category, and this also runs after a
+            // The retry button is shown only for the ERROR type, and this also runs after a
             // plain HIDE, so a hidden panel can still switch its button.
             if (retry != null)
             {
-                if (category == AlbetiaMessageNotification.NotificationCategory.ERROR)
+                if (type == AlbetiaMessageNotification.NotificationType.ERROR)
                 {
                     retry.gameObject.SetActive(true);
                 }

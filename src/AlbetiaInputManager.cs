@@ -44,6 +44,12 @@ namespace Albetia
                         if (obj.onMouseInputEvent != null)
                             obj.onMouseInputEvent(touchCoord);
                     });
+
+                // A click's down and up points become a gesture, raised from Update.
+                UnityJSComm.Instance.AddSchemeCallback(UnityJSComm.Schemes.OnMouseClick, (dat) =>
+                    {
+                        obj.ProcessMouseInputJSON(dat.Current.ToString());
+                    });
             };
         // Singleton Pattern
         public static AlbetiaInputManager Instance { get { return InstancePool.Get(je); } }
@@ -221,6 +227,11 @@ namespace Albetia
         {
             isTouchStarted = false;
             isTouchEnded = false;
+        }
+
+        private void Update()
+        {
+            ProcessGestures();
         }
 
         /// <summary>

@@ -663,10 +663,8 @@ namespace Albetia
                 return indexLookupTable[index];
             }
 
-            // The presence check here reads _NODE while the value is read from _BNODE; both come
-            // from the base class and must refer to the same entry for the check to match the
-            // read.
-            if (_NODE[index] == null)
+            // The presence check reads the same _BNODE entry that is read below.
+            if (((BSONValue) _BNODE)[index].isNone)
             {
                 AlbetiaJSONValue TMP_VAL = new BSONValueNull(null);
                 indexLookupTable.Add(index, TMP_VAL);

@@ -150,8 +150,16 @@ namespace Albetia
                 ProcessSceneObject(obj);
             }
 
-            // remove scene objects that no longer exist, not-necessary since we construct new list
-            // and it discards the previous one
+            // remove scene objects that no longer exist: their spawned content is destroyed and the
+            // new list replaces the previous one
+            foreach (AlbetiaSceneObjectInstance previous in currentObjects)
+            {
+                if (!updatedObjects.Contains(previous))
+                {
+                    previous.Destroy();
+                }
+            }
+
             currentObjects.Clear();
             currentObjects.AddRange(updatedObjects);
         }

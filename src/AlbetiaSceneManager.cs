@@ -88,7 +88,7 @@ namespace Albetia {
                         Instance.EnableActiveSceneObject(json["sceneObjectID"].GetInt());
                     });
 
-                    UnityJSComm.Instance.AddSchemeCallback(UnityJSComm.Schemes.OnDisableSceneObject, (AlbetiaJSON json) => {
+                    UnityJSComm.Instance.AddSchemeCallback(UnityJSComm.Schemes.OnDisableActiveSceneObject, (AlbetiaJSON json) => {
                         Instance.DisableActiveSceneObject(json["sceneObjectID"].GetInt());
                     });
 
@@ -149,7 +149,7 @@ namespace Albetia {
                 // Get the Scenes for the project
                 AlbetiaHTTPManager.Instance.Request(url, (BestHTTP.HTTPResponse request, AlbetiaHTTPManager.RequestState status) => {
                     // There was an error processing
-                    if (status != AlbetiaHTTPManager.RequestState.DATA) {
+                    if (status != AlbetiaHTTPManager.RequestState.SUCCESS) {
                         // On failure the known scenes stay untouched, and clearing isFetching lets
                         // the next cycle retry.
                         Debug.LogError("AlbetiaSceneManager:BeginUpdateTask:Failed Download " + status);
@@ -207,9 +207,18 @@ namespace Albetia {
         }
 
         /// <summary>
-        /// Always returns null.
+        /// The spawned object of that scene object in whichever scene holds it, or null.
         /// </summary>
         public GameObject FindSceneObject(int sceneObjectID) {
+            foreach (AlbetiaSceneInstance scene in sceneValues.Values) {
+                AlbetiaSceneObjectInstance found = scene.FindSceneObject(sceneObjectID);
+
+                if (found != null) {
+                    Transform root = found.FindInInstance<Transform>();
+                    return root != null ? root.gameObject : null;
+                }
+            }
+
             return null;
         }
 

@@ -138,7 +138,9 @@ namespace Albetia
 				}
 				else if (current.Queue > largestValue.Queue)
 				{
+					// a larger priority drops the entries collected for the smaller one
 					largestValue = current;
+					this.returnListIndex.Clear();
 					this.returnListIndex.Add(i);
 				}
 			}

@@ -22,6 +22,17 @@ namespace Albetia
 		}
 
 		/// <summary>
+		/// The component of the given type on a spawned scene object, or null when the object or the
+		/// component is missing.
+		/// </summary>
+		protected static T FindOnSceneObject<T>(int sceneObjectID) where T : UnityEngine.Component
+		{
+			UnityEngine.GameObject sceneObject = AlbetiaSceneManager.Instance.FindSceneObject(sceneObjectID);
+
+			return sceneObject != null ? sceneObject.GetComponent<T>() : null;
+		}
+
+		/// <summary>
 		/// Gets the hash associated with the Event
 		/// </summary>
 		/// <value>The event.</value>

@@ -188,6 +188,7 @@ namespace Albetia
             // FindChild searches direct children only, so ViewTarget must stay a direct child of
             // the camera, as SetupNewProject creates it; otherwise targetPosition is set to null.
             manager.targetPosition = arCam.gameObject.transform.FindChild("ViewTarget");
+            manager.cam = arCam.gameObject.GetComponent<BeaconCamera>();
 
             if (controller != null)
             {

@@ -96,7 +96,7 @@ namespace Albetia
                             AlbetiaURL fileURL = AlbetiaAPIHelper.GetAssetURL(finalJSON["Filename"].GetString());
                             APIAssetType contenttype = AlbetiaAPIHelper.GetAssetType(fileURL);
 
-                            if (contenttype == APIAssetType.Image)
+                            if (contenttype == APIAssetType.Texture)
                             {
                                 // The image download fills the 50-100 band: 40 percent of it
                                 // reports 50 + 20 = 70.

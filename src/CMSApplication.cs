@@ -50,19 +50,75 @@ public class CMSApplication : MonoBehaviour
 
 	private AlbetiaApplicationData applicationData;
 
+	private AlbetiaUserAdapter[] adapters = new AlbetiaUserAdapter[0];
+	private AlbetiaDownloadTracker fetchTracker;
+
+	private void Start()
+	{
+		StartApplication();
+	}
+
+	/// <summary>
+	/// Loads the caches, tells the scene's adapters the fetch lifecycle and fetches the application
+	/// record, which OnFetchComplete hands to the application data.
+	/// </summary>
 	public void StartApplication()
 	{
+		if (Instance.performCaching)
+		{
+			Fetcher.LoadCache();
+			ApplicationData.LoadCache();
+		}
 
-	}	
+		adapters = FindObjectsOfType<AlbetiaUserAdapter>();
+
+		for (int i = 0; i < adapters.Length; i++)
+		{
+			if (isFirstRun)
+			{
+				adapters[i].OnPreFetch();
+			}
+			else
+			{
+				adapters[i].OnRestart();
+			}
+		}
+
+		isFirstRun = false;
+
+		fetchTracker = Fetcher.FetchText(FullFetchURL, OnFetchComplete, AlbetiaWWWTaskManager.TaskType.STATIC_OVERRIDE);
+		StartCoroutine(ReportLoading());
+	}
+
+	private IEnumerator ReportLoading()
+	{
+		while (fetchTracker != null)
+		{
+			for (int i = 0; i < adapters.Length; i++)
+			{
+				adapters[i].OnLoading(fetchTracker.Progress * 100.0f);
+			}
+
+			yield return null;
+		}
+	}
 
 	private void OnFetchComplete(AlbetiaURL url, AlbetiaWWWData data)
 	{
+		fetchTracker = null;
+
 		if (!data.IsValid)
 		{
 			return;
 		}
 
 		ApplicationData.ConstructNewApplication(data.Data);
+
+		for (int i = 0; i < adapters.Length; i++)
+		{
+			adapters[i].OnLoading(100.0f);
+			adapters[i].OnPostFetch();
+		}
 	}
 
 	public AlbetiaWWWTaskManager Fetcher
@@ -111,15 +167,15 @@ public class CMSApplication : MonoBehaviour
 	{
 		get
 		{
-			// The first access builds the instance and its settings. A URL without "dev" gives a
-			// version like "Release.0.2.5".
+			// The first access builds the instance and its settings. A loaded URL without "dev"
+			// gives a version like "Release.0.2.5".
 			if (_INSTANCE == null)
 			{
 				_INSTANCE = InstanceCreator.GenerateInstance<CMSApplication>();
 
 				{
-					string badge = (_INSTANCE.baseApiURL.Contains("dev") ? "Development " : "Release");
 					_INSTANCE.SetBuildInfo();
+					string badge = (_INSTANCE.baseApiURL.Contains("dev") ? "Development" : "Release");
 					_INSTANCE.albetiaVersion = badge + "." + _ALBETIAVER_MAJ + "." + _ALBETIAVER_MIN + "." + _ALBETIAVER_SUB;
 				}
 				

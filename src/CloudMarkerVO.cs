@@ -51,7 +51,7 @@ namespace Albetia
 				AlbetiaAPIHelper.GetAPIURL(APIEndpointType.VuforiaImage, vuID),
 				(HTTPResponse resp, AlbetiaHTTPManager.RequestState state) =>
 			{
-				if (state != AlbetiaHTTPManager.RequestState.Success)
+				if (state != AlbetiaHTTPManager.RequestState.SUCCESS)
 				{
 					progress(100f);
 					GenerateLocalCache();

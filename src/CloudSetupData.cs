@@ -322,6 +322,19 @@ namespace Albetia
 
 		private void SetupNewProject()
 		{
+			// create a gameobject for the AlbetiaImageTargetManager script
+			GameObject imgmgr = new GameObject ("AlbetiaCloudAugmentation");
+			imgmgr.AddComponent<AlbetiaImageTargetManager> ();
+
+			// the cloud handler reads the CloudRecoBehaviour on its own object
+			GameObject cloud = new GameObject ("AlbetiaCloudRecognition");
+			cloud.AddComponent<Vuforia.CloudRecoBehaviour> ();
+			cloud.AddComponent<AlbetiaVuforiaCloudHandler> ();
+
+			// create a gameobject for the AR camera
+			GameObject camobj = new GameObject ("AlbetiaARCamera");
+			camobj.AddComponent<Camera> ();
+			camobj.AddComponent<Vuforia.VuforiaBehaviour> ();
 		}
 	}
 }

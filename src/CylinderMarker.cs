@@ -28,8 +28,8 @@ namespace Albetia
 
 		public override GameObject SpawnVisual()
 		{
-			GameObject headerObject = new GameObject ("TRIGGER_CYL_" + ObjectTitle);
-			TriggerHeader triggerHeader = headerObject.AddComponent <TriggerHeader> ();
+			TriggerHeader triggerHeader = TriggerHeader.CreateOrFind (DatabaseID, "default");
+			GameObject headerObject = triggerHeader.gameObject;
 
 			// Always attaches to the tracker named "default", whatever the record holds; when none
 			// is found the header is returned unattached.

@@ -8,7 +8,7 @@ namespace Albetia
 	/// Forwards each lifecycle hook to a UnityEvent so that handlers can be wired up in the
 	/// Inspector.
 	/// </summary>
-	public class DefaultAlbetiaAdapter : AlbetiaAdapter
+	public class DefaultAlbetiaAdapter : AlbetiaUserAdapter
     {
         public UnityEvent onPreFetchCallback = new UnityEvent();
         public UnityEvent onPostFetchCallback = new UnityEvent();
@@ -30,7 +30,7 @@ namespace Albetia
             onRestartCallback.Invoke();
         }
 
-        public override void OnLoadPercentage(float percentLoaded)
+        public override void OnLoading(float percentLoaded)
         {
             onLoadingCallback.Invoke(percentLoaded);
         }

@@ -81,13 +81,17 @@ namespace Albetia
             objectRef.transform.localRotation = initialRotation;
         }
 
-        public void ResetAnimation()
+        /// <summary>
+        /// Returns to the first key, or to the last one for a backward take, which searches down
+        /// from its reference.
+        /// </summary>
+        public void ResetAnimation(bool backward = false)
         {
             if (objectRef == null)
             {
                 return;
             }
-            lastReferenceFrame = frames[0];
+            lastReferenceFrame = backward ? frames[frames.Count - 1] : frames[0];
             if (lastReferenceFrame.HasTranslation == true)
             {
                 objectRef.transform.localPosition = lastReferenceFrame.Translation;

@@ -27,7 +27,7 @@ namespace Albetia
             go.name = name;
             // we handle this variable as part of this particular class
             // as we don't want it in the prefab
-            if (animState.HasAnimation)
+            if (animState != null && animState.HasAnimation)
             {
                 // Copies without an animation controller keep their defaults.
                 AlbetiaG3DJAnimationController controller = go.GetComponent<AlbetiaG3DJAnimationController>();
@@ -56,7 +56,7 @@ namespace Albetia
                         controller.isLooping = false;
                     }
 
-                    if (animState.AnimPlayState == Object3DAnimationState.PlayState.none)
+                    if (animState.AnimPlayState == Object3DAnimationState.PlayState.paused)
                     {
                         controller.autoAnimate = false;
                     }

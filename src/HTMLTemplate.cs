@@ -24,6 +24,9 @@ namespace Albetia {
         // stores callbacks when the user interacts with the HTML site
         private Dictionary<string, OnSchemaRecieved> schemaCallbacks = new Dictionary<string, OnSchemaRecieved>();
 
+        // raw messages per scheme, for listeners that read the whole message
+        private Dictionary<string, System.Action<JSCommMessage>> rawListeners = new Dictionary<string, System.Action<JSCommMessage>>();
+
         // single point callback what handles just the javascript being evaluated
         private OnJSEvalRecieved jsEvalCallback;
 
@@ -119,6 +122,11 @@ namespace Albetia {
 
         private void OnMessageRecieved (UniWebView view, UniWebViewMessage message)
         {
+            if (rawListeners.ContainsKey(message.scheme))
+            {
+                rawListeners[message.scheme](new JSCommMessage(message));
+            }
+
             // to avoid spambacks
             if (schemaCallbacks.ContainsKey (message.scheme)) 
             {
@@ -176,6 +184,23 @@ namespace Albetia {
             }
             else {
                 schemaCallbacks.Add (schema, callback);
+            }
+        }
+
+        /// <summary>
+        /// Hands every message the page sends with this scheme to the listener, unparsed.
+        /// </summary>
+        public void BeginListening (string scheme, System.Action<JSCommMessage> listener)
+        {
+            view.AddUrlScheme(scheme);
+
+            if (rawListeners.ContainsKey(scheme))
+            {
+                rawListeners[scheme] += listener;
+            }
+            else
+            {
+                rawListeners.Add(scheme, listener);
             }
         }
 

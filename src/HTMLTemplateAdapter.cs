@@ -117,7 +117,7 @@ namespace Albetia
 
                 UnityJSComm.Instance.AddSchemeCallback(UnityJSComm.Schemes.OnTakeScreenshot, delegate (AlbetiaJSON obj)
                 {
-                    AlbetiaScreenShare.Instance.TakeAndShareScreenshot();
+                    AlbetiaUtil.Instance.TakeAndShareScreenshot();
                 });
 
                 UnityJSComm.Instance.AddSchemeCallback(UnityJSComm.Schemes.OnOpenUrlExternalBrowser, delegate (AlbetiaJSON obj)

@@ -50,9 +50,9 @@ namespace Albetia
 					return triggerHeader;
 				}
 
-				triggerHeader = new GameObject ("TRIGGER_IMG_" + data.Record.TargetID);
-				TriggerHeader header1 = triggerHeader.AddComponent<TriggerHeader> ();
-				AlbetiaAugmentationController.Instance.cloudAugmentation.AddNewAugmentation (data.Record.TargetID, false, GetNormalizedMarkerSize (data.Record.Width, data.Record.Height), header1.Parent);
+				// CreateOrFind builds the header's Parent and registers it with the cloud augmentation.
+				TriggerHeader header1 = TriggerHeader.CreateOrFind (DatabaseID, data.Record.TargetID, data.Record.Width, data.Record.Height);
+				triggerHeader = header1.gameObject;
 			}
 
 			return triggerHeader;

@@ -23,9 +23,8 @@ namespace Albetia
 
             if (!string.IsNullOrEmpty(url))
             {
-                // This uses GetComponent rather than AddComponent, so the plane must already carry
-                // a clickable component.
-                go.GetComponent<AlbetiaClickableObject>().SetAction(new OpenURLAction(url));
+                // The plane carries no clickable component, so each copy gets its own.
+                go.AddComponent<AlbetiaClickableObject>().SetAction(new OpenURLAction(url));
             }
 
             go.SetActive(true);
@@ -79,7 +78,7 @@ namespace Albetia
                             AlbetiaURL fileURL = AlbetiaAPIHelper.GetAssetURL(finalJSON["Filename"].GetString());
                             APIAssetType contenttype = AlbetiaAPIHelper.GetAssetType(fileURL);
 
-                            if (contenttype == APIAssetType.Image)
+                            if (contenttype == APIAssetType.Texture)
                             {
                                 AlbetiaHTTPManager.Instance.Request(fileURL,
                                     delegate (BestHTTP.HTTPResponse resf, AlbetiaHTTPManager.RequestState statef)

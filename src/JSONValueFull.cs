@@ -661,6 +661,14 @@ namespace Albetia
         }
 
         /// <summary>
+        /// The node as JSON text.
+        /// </summary>
+        public override string ToString()
+        {
+            return _NODE.ToString();
+        }
+
+        /// <summary>
         /// Round-trips the node through its string form, so the returned AlbetiaJSON is built from
         /// a fresh parse of this subtree.
         /// </summary>

@@ -78,7 +78,7 @@ namespace Albetia
 
 		public override GameObject SpawnVisual()
 		{
-			if (IsComplete) {
+			if (IsComplete && meshData != null) {
 				// When no animation node was present, HasAnimation stays false, so the controller
 				// is left at its defaults.
 				GameObject model = meshData.Spawn ();

@@ -19,12 +19,43 @@ namespace Albetia
 		{
 		}
 
+		private AlbetiaAudioInstance aud;
+
 		/// <summary>
-		/// Parses nothing and never calls Complete, so the object stays incomplete and callbacks
-		/// waiting on it never fire.
+		/// The audio File is fetched like ObjectVideo's movie; without one the object completes at
+		/// once.
 		/// </summary>
 		protected override void ParseData(AlbetiaJSONValue json)
 		{
+			if (!json.GetNode("File").IsNullNode())
+			{
+				int id = json.GetNode("File").GetInt();
+
+				CMSApplication.Instance.ApplicationData.AddCallback(APIEndpointType.File, id, OnFetchComplete);
+				RegisterDownloadTracker(CMSApplication.Instance.Fetcher.FetchAPI(APIEndpointType.File, id, AlbetiaWWWTaskManager.TaskType.STATIC_PREFETCH));
+			}
+			else
+			{
+				Complete();
+			}
+		}
+
+		public override GameObject SpawnVisual()
+		{
+			if (IsComplete)
+			{
+				GameObject spawn = new GameObject(ObjectTitle);
+				spawn.AddComponent<AlbetiaaudController>().Set(aud);
+				return spawn;
+			}
+
+			return base.SpawnVisual();
+		}
+
+		private void OnFetchComplete(StreamObject obj)
+		{
+			aud = obj.Stream<ObjectFile>().Audio;
+			Complete();
 		}
 	}
 

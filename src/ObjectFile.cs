@@ -29,7 +29,7 @@ namespace Albetia
                 AlbetiaURL url = AlbetiaAPIHelper.GetAssetURL (json.GetNode ("Filename").GetString ());
                 APIAssetType assetType = AlbetiaAPIHelper.GetAssetType (url);
 
-                if (assetType == APIAssetType.Image) 
+                if (assetType == APIAssetType.Texture) 
                 {
                     RegisterDownloadTracker(CMSApplication.Instance.Fetcher.FetchBytes(url, OnImageFetch, AlbetiaWWWTaskManager.TaskType.STATIC_PREFETCH));
                 }
@@ -83,7 +83,7 @@ namespace Albetia
         {
             if (data.IsValid) 
             {
-                // Audio completes through OnAudioComplete; no property exposes the instance.
+                // Audio completes through OnAudioComplete; Audio exposes the instance.
                 audio = AlbetiaAudioInstance.ConstructNewInstance (data.Bytes, ObjectTitle, OnAudioComplete);
             }
             else {
@@ -104,6 +104,9 @@ namespace Albetia
         }
         public AlbetiaVideoInstance Movie {
             get { return movie; }
+        }
+        public AlbetiaAudioInstance Audio {
+            get { return audio; }
         }
     }
 }

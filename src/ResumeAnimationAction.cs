@@ -12,6 +12,12 @@ namespace Albetia {
 
 		protected override void OnAction ()
 		{
+			AlbetiaG3DJAnimationController anim = FindOnSceneObject<AlbetiaG3DJAnimationController>(sceneObjectID);
+
+			if (anim != null)
+			{
+				anim.Resume();
+			}
 		}
 	}
 }

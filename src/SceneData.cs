@@ -48,6 +48,8 @@ namespace Albetia
 
                         int objCount = finalJSON["SceneObjects"].Count();
 
+                        bufferSceneObjects.Clear();
+
                         // A scene with no objects reports completion at once, since no object
                         // callback would ever fire.
                         if (objCount == 0)
@@ -61,8 +63,6 @@ namespace Albetia
 
                             return;
                         }
-
-                        bufferSceneObjects.Clear();
 
                         float[] loaders = new float[objCount];
                         // Starts at 1 so the first completed object reports as 1 of objCount;

@@ -154,6 +154,9 @@ namespace Albetia
             ObjectActionController n1 = obj.AddComponent<ObjectActionController>();
             n1.Setup(actionJSON);
 
+            // an object the CMS marks hidden waits for the page to enable it
+            obj.SetActive(display != DisplayType.hidden);
+
             return obj;
         }
 

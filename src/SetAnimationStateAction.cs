@@ -18,6 +18,16 @@ namespace Albetia {
 
 		protected override void OnAction ()
 		{
+			AlbetiaG3DJAnimationController anim = FindOnSceneObject<AlbetiaG3DJAnimationController>(sceneObjectID);
+
+			if (anim != null)
+			{
+				anim.isLooping = isLooping;
+				anim.animationSpeed = speed;
+				anim.animDirection = direction == "backward" ? AlbetiaG3DJAnimationState.AnimationDirection.BACKWARD : AlbetiaG3DJAnimationState.AnimationDirection.FORWARD;
+				// the take restarts with the new state
+				anim.Animate();
+			}
 		}
 	}
 }

@@ -14,6 +14,16 @@ namespace Albetia {
 
 		protected override void OnAction ()
 		{
+			AlbetiaVideoController video = FindOnSceneObject<AlbetiaVideoController>(sceneObjectID);
+
+			// a video restarts at its end, so a looping state plays it and any other stops it
+			if (video != null)
+			{
+				if (isLooping)
+					video.Play();
+				else
+					video.Stop();
+			}
 		}
 	}
 }

@@ -12,6 +12,7 @@ namespace Albetia {
 
 		protected override void OnAction ()
 		{
+			new ActionTriggerShowSceneObj(sceneObjectID).PerformAction();
 		}
 	}
 }

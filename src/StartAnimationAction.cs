@@ -12,6 +12,13 @@ namespace Albetia {
 
 		protected override void OnAction ()
 		{
+			AlbetiaG3DJAnimationController anim = FindOnSceneObject<AlbetiaG3DJAnimationController>(sceneObjectID);
+
+			if (anim != null)
+			{
+				anim.Resume();
+				anim.Animate();
+			}
 		}
 	}
 }

@@ -12,6 +12,12 @@ namespace Albetia {
 
 		protected override void OnAction ()
 		{
+			AlbetiaVideoController video = FindOnSceneObject<AlbetiaVideoController>(sceneObjectID);
+
+			if (video != null)
+			{
+				video.Play();
+			}
 		}
 	}
 }

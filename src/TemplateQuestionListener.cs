@@ -141,9 +141,9 @@ public class TemplateQuestionListener : MonoBehaviour
 	{
 		bool hide = json["isHidden"].GetBool(true);
 
-		if (parent.activeInHierarchy != hide)
+		if (parent.activeInHierarchy == hide)
 		{
-			parent.SetActive(hide);
+			parent.SetActive(!hide);
 		}
 	}
 

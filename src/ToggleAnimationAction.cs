@@ -12,6 +12,15 @@ namespace Albetia {
 
 		protected override void OnAction ()
 		{
+			AlbetiaG3DJAnimationController anim = FindOnSceneObject<AlbetiaG3DJAnimationController>(sceneObjectID);
+
+			if (anim != null)
+			{
+				if (anim.IsPaused)
+					anim.Resume();
+				else
+					anim.Pause();
+			}
 		}
 	}
 }

@@ -1,5 +1,4 @@
 using UnityEngine;
-using Albetia.Internal;
 using Albetia;
 
 namespace Albetia

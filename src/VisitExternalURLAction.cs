@@ -14,6 +14,7 @@ namespace Albetia {
 
 		protected override void OnAction ()
 		{
+			new ActionTriggerExternalUrl(url).PerformAction();
 		}
 	}
 }

@@ -1,0 +1,31 @@
+// Stand-in for Unity's UnityEngine.Behaviour (engine stand-in: a component that can be enabled).
+namespace UnityEngine
+{
+	public class Behaviour : Component
+	{
+		internal bool m_Enabled = true;
+
+		public bool enabled
+		{
+			get { return m_Enabled; }
+			set
+			{
+				if (m_Enabled == value)
+				{
+					return;
+				}
+				m_Enabled = value;
+				EnabledChanged();
+			}
+		}
+
+		public bool isActiveAndEnabled
+		{
+			get { return m_Enabled && !m_Destroyed && (object)m_GameObject != null && m_GameObject.activeInHierarchy; }
+		}
+
+		internal virtual void EnabledChanged()
+		{
+		}
+	}
+}

@@ -1,0 +1,240 @@
+// Stand-in for Unity's UnityEngine.Input with Touch, TouchPhase, Gyroscope, Compass and LocationService (engine stand-in; the driver feeds it).
+using System;
+using System.Collections.Generic;
+
+namespace UnityEngine
+{
+	public enum TouchPhase
+	{
+		Began = 0,
+		Moved = 1,
+		Stationary = 2,
+		Ended = 3,
+		Canceled = 4,
+	}
+
+	public struct Touch
+	{
+		public int fingerId { get; set; }
+		public Vector2 position { get; set; }
+		public Vector2 rawPosition { get; set; }
+		public Vector2 deltaPosition { get; set; }
+		public float deltaTime { get; set; }
+		public int tapCount { get; set; }
+		public TouchPhase phase { get; set; }
+	}
+
+	public class Gyroscope
+	{
+		internal Gyroscope()
+		{
+			attitude = Quaternion.identity;
+			gravity = new Vector3(0f, 0f, -1f);
+			updateInterval = 1f / 60f;
+		}
+
+		public bool enabled { get; set; }
+		public float updateInterval { get; set; }
+		/// <summary>The device lies still, face up: no rotation, gravity along -Z (in g).</summary>
+		public Quaternion attitude { get; internal set; }
+		public Vector3 gravity { get; internal set; }
+		public Vector3 rotationRate { get { return Vector3.zero; } }
+		public Vector3 rotationRateUnbiased { get { return Vector3.zero; } }
+		public Vector3 userAcceleration { get { return Vector3.zero; } }
+	}
+
+	public class Compass
+	{
+		internal Compass()
+		{
+		}
+
+		public bool enabled { get; set; }
+		public float trueHeading { get; internal set; }
+		public float magneticHeading { get; internal set; }
+		public float headingAccuracy { get; internal set; }
+		/// <summary>Magnetic field in microteslas, in device axes.</summary>
+		public Vector3 rawVector { get; internal set; }
+		/// <summary>Time of the last heading update in seconds since 1970, as Unity's; 0 before any.</summary>
+		public double timestamp { get; internal set; }
+	}
+
+	public enum LocationServiceStatus
+	{
+		Stopped = 0,
+		Initializing = 1,
+		Running = 2,
+		Failed = 3,
+	}
+
+	public struct LocationInfo
+	{
+		internal float m_Latitude;
+		internal float m_Longitude;
+		internal float m_Altitude;
+		internal float m_HorizontalAccuracy;
+		internal float m_VerticalAccuracy;
+		internal double m_Timestamp;
+
+		public float latitude { get { return m_Latitude; } }
+		public float longitude { get { return m_Longitude; } }
+		public float altitude { get { return m_Altitude; } }
+		public float horizontalAccuracy { get { return m_HorizontalAccuracy; } }
+		public float verticalAccuracy { get { return m_VerticalAccuracy; } }
+		public double timestamp { get { return m_Timestamp; } }
+	}
+
+	public class LocationService
+	{
+		private bool m_HasFix;
+		private LocationInfo m_Fix;
+
+		internal LocationService()
+		{
+		}
+
+		public bool isEnabledByUser { get { return true; } }
+
+		public LocationServiceStatus status { get; private set; }
+
+		public void Start()
+		{
+			Start(10f, 10f);
+		}
+
+		public void Start(float desiredAccuracyInMeters)
+		{
+			Start(desiredAccuracyInMeters, 10f);
+		}
+
+		public void Start(float desiredAccuracyInMeters, float updateDistanceInMeters)
+		{
+			status = LocationServiceStatus.Running;
+		}
+
+		public void Stop()
+		{
+			status = LocationServiceStatus.Stopped;
+		}
+
+		/// <summary>The last fix while the service runs; before a fix (or when stopped) all zero.</summary>
+		public LocationInfo lastData
+		{
+			get
+			{
+				if (status != LocationServiceStatus.Running || !m_HasFix)
+				{
+					return new LocationInfo();
+				}
+				return m_Fix;
+			}
+		}
+
+		internal void SetFix(float latitude, float longitude, float altitude, double timestamp)
+		{
+			m_Fix.m_Latitude = latitude;
+			m_Fix.m_Longitude = longitude;
+			m_Fix.m_Altitude = altitude;
+			m_Fix.m_HorizontalAccuracy = 5f;
+			m_Fix.m_VerticalAccuracy = 5f;
+			m_Fix.m_Timestamp = timestamp;
+			m_HasFix = true;
+		}
+
+		internal void Reset()
+		{
+			m_HasFix = false;
+			m_Fix = new LocationInfo();
+			status = LocationServiceStatus.Stopped;
+		}
+	}
+
+	public static class Input
+	{
+		// Touches with the frame in which they are seen.
+		private static readonly List<KeyValuePair<int, Touch>> s_Touches = new List<KeyValuePair<int, Touch>>();
+		private static Gyroscope s_Gyro = new Gyroscope();
+		private static Compass s_Compass = new Compass();
+		private static readonly LocationService s_Location = new LocationService();
+
+		public static bool multiTouchEnabled { get; set; } = true;
+
+		/// <summary>The device lies still, face up: gravity along -Z (in g).</summary>
+		public static Vector3 acceleration { get; internal set; } = new Vector3(0f, 0f, -1f);
+
+		public static Gyroscope gyro { get { return s_Gyro; } }
+		public static Compass compass { get { return s_Compass; } }
+		public static LocationService location { get { return s_Location; } }
+
+		public static int touchCount
+		{
+			get { return Current().Count; }
+		}
+
+		public static Touch[] touches
+		{
+			get { return Current().ToArray(); }
+		}
+
+		public static Touch GetTouch(int index)
+		{
+			List<Touch> current = Current();
+			if (index < 0 || index >= current.Count)
+			{
+				throw new ArgumentException("Index out of bounds.");
+			}
+			return current[index];
+		}
+
+		private static List<Touch> Current()
+		{
+			int frame = Time.frameCount;
+			List<Touch> current = new List<Touch>();
+			lock (s_Touches)
+			{
+				s_Touches.RemoveAll(t => t.Key < frame);
+				foreach (KeyValuePair<int, Touch> t in s_Touches)
+				{
+					if (t.Key == frame)
+					{
+						current.Add(t.Value);
+					}
+				}
+			}
+			return current;
+		}
+
+		// A touch that begins (phase Began) in the given frame.
+		internal static void AddTouch(Vector2 position, int frame)
+		{
+			lock (s_Touches)
+			{
+				int count = s_Touches.FindAll(t => t.Key == frame).Count;
+				if (!multiTouchEnabled && count > 0)
+				{
+					return;
+				}
+				Touch touch = new Touch();
+				touch.fingerId = count;
+				touch.position = position;
+				touch.rawPosition = position;
+				touch.phase = TouchPhase.Began;
+				touch.tapCount = 1;
+				s_Touches.Add(new KeyValuePair<int, Touch>(frame, touch));
+			}
+		}
+
+		internal static void ResetState()
+		{
+			lock (s_Touches)
+			{
+				s_Touches.Clear();
+			}
+			multiTouchEnabled = true;
+			acceleration = new Vector3(0f, 0f, -1f);
+			s_Gyro = new Gyroscope();
+			s_Compass = new Compass();
+			s_Location.Reset();
+		}
+	}
+}

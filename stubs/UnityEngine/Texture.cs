@@ -1,0 +1,63 @@
+// Stand-in for Unity's UnityEngine.Texture and its enums FilterMode, TextureWrapMode, TextureFormat (engine stand-in; no GPU).
+using System;
+using System.Threading;
+
+namespace UnityEngine
+{
+	public enum FilterMode
+	{
+		Point = 0,
+		Bilinear = 1,
+		Trilinear = 2,
+	}
+
+	public enum TextureWrapMode
+	{
+		Repeat = 0,
+		Clamp = 1,
+		Mirror = 2,
+		MirrorOnce = 3,
+	}
+
+	public enum TextureFormat
+	{
+		Alpha8 = 1,
+		ARGB4444 = 2,
+		RGB24 = 3,
+		RGBA32 = 4,
+		ARGB32 = 5,
+		RGB565 = 7,
+		BGRA32 = 14,
+	}
+
+	public class Texture : Object
+	{
+		private static int s_NextNativeHandle = 0x1000;
+
+		// The stand-in has no GPU: each texture gets its own made-up handle, as a native texture would.
+		private readonly IntPtr m_NativeHandle = new IntPtr(Interlocked.Increment(ref s_NextNativeHandle));
+
+		protected Texture()
+		{
+			filterMode = FilterMode.Bilinear;
+			wrapMode = TextureWrapMode.Repeat;
+			anisoLevel = 1;
+		}
+
+		public virtual int width { get { return 0; } set { throw new NotSupportedException("Texture.width can't be set."); } }
+		public virtual int height { get { return 0; } set { throw new NotSupportedException("Texture.height can't be set."); } }
+		public FilterMode filterMode { get; set; }
+		public TextureWrapMode wrapMode { get; set; }
+		public int anisoLevel { get; set; }
+
+		public Vector2 texelSize
+		{
+			get { return new Vector2(width > 0 ? 1f / width : 0f, height > 0 ? 1f / height : 0f); }
+		}
+
+		public IntPtr GetNativeTexturePtr()
+		{
+			return m_NativeHandle;
+		}
+	}
+}

@@ -1,0 +1,110 @@
+// Stand-in for Unity's UnityEngine.UI.Dropdown (engine stand-in; options, value and its event, no popup list).
+using System.Collections.Generic;
+using UnityEngine.Events;
+
+namespace UnityEngine.UI
+{
+	public class Dropdown : Selectable
+	{
+		public class OptionData
+		{
+			public OptionData()
+			{
+			}
+
+			public OptionData(string text)
+			{
+				this.text = text;
+			}
+
+			public OptionData(Sprite image)
+			{
+				this.image = image;
+			}
+
+			public OptionData(string text, Sprite image)
+			{
+				this.text = text;
+				this.image = image;
+			}
+
+			public string text { get; set; }
+			public Sprite image { get; set; }
+		}
+
+		public class DropdownEvent : UnityEvent<int>
+		{
+		}
+
+		private List<OptionData> m_Options = new List<OptionData>();
+		private int m_Value;
+		private DropdownEvent m_OnValueChanged = new DropdownEvent();
+
+		public Text captionText { get; set; }
+
+		public List<OptionData> options
+		{
+			get { return m_Options; }
+			set
+			{
+				m_Options = value;
+				RefreshShownValue();
+			}
+		}
+
+		/// <summary>Setting a different value clamps it to the options and raises onValueChanged; with no options it is ignored.</summary>
+		public int value
+		{
+			get { return m_Value; }
+			set
+			{
+				if (value == m_Value || m_Options == null || m_Options.Count == 0)
+				{
+					return;
+				}
+				m_Value = Mathf.Clamp(value, 0, m_Options.Count - 1);
+				RefreshShownValue();
+				m_OnValueChanged.Invoke(m_Value);
+			}
+		}
+
+		public DropdownEvent onValueChanged
+		{
+			get { return m_OnValueChanged; }
+			set { m_OnValueChanged = value; }
+		}
+
+		public void AddOptions(List<string> options)
+		{
+			foreach (string text in options)
+			{
+				m_Options.Add(new OptionData(text));
+			}
+			RefreshShownValue();
+		}
+
+		public void AddOptions(List<OptionData> options)
+		{
+			m_Options.AddRange(options);
+			RefreshShownValue();
+		}
+
+		public void ClearOptions()
+		{
+			m_Options.Clear();
+			m_Value = 0;
+			RefreshShownValue();
+		}
+
+		/// <summary>Shows the selected option's text in captionText, when there is one.</summary>
+		public void RefreshShownValue()
+		{
+			if (captionText == null)
+			{
+				return;
+			}
+			bool has = m_Options != null && m_Value >= 0 && m_Value < m_Options.Count && m_Options[m_Value] != null;
+			captionText.text = has ? m_Options[m_Value].text : "";
+		}
+	}
+}

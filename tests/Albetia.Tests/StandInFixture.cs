@@ -1,0 +1,46 @@
+using System;
+using System.IO;
+using UnityEngine;
+using UnityEngine.StandIn;
+using Xunit;
+
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+namespace Albetia.Tests
+{
+	/// <summary>
+	/// Each test starts from an empty engine with its own persistentDataPath.
+	/// </summary>
+	public abstract class StandInTest : IDisposable
+	{
+		protected readonly string DataPath;
+
+		protected StandInTest()
+		{
+			Engine.Reset();
+			DataPath = Path.Combine(Path.GetTempPath(), "albetia-test-" + Guid.NewGuid().ToString("N"));
+			Directory.CreateDirectory(DataPath);
+			Engine.PersistentDataPath = DataPath;
+		}
+
+		/// <summary>
+		/// Runs frames until the condition holds, failing after the given game time.
+		/// </summary>
+		protected static void RunUntil(Func<bool> condition, float seconds = 10.0f)
+		{
+			DateTime limit = DateTime.Now.AddSeconds(seconds);
+
+			while (!condition())
+			{
+				Assert.True(DateTime.Now < limit, "condition not met in time");
+				Engine.RunFrames(1);
+				System.Threading.Thread.Sleep(1);
+			}
+		}
+
+		public virtual void Dispose()
+		{
+			Engine.Reset();
+		}
+	}
+}
