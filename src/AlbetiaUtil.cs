@@ -305,7 +305,7 @@ namespace Albetia
             {
                 // Wraps to startFrame, not 0. With 10 sprites and startFrame 3, frames 0–2 play
                 // only once and then 3–9 loop.
-                index = Mathf.Min(startFrame, sprites.Length);
+                index = Mathf.Min(startFrame, sprites.Length - 1);
             }
 
             // Check if framerate interval has elapsed
