@@ -62,7 +62,7 @@ namespace Vuforia.StandIn
 		{
 			int count = 0;
 
-			foreach (TrackableBehaviour behaviour in Object.FindObjectsOfType<TrackableBehaviour>())
+			foreach (TrackableBehaviour behaviour in Resources.FindObjectsOfTypeAll<TrackableBehaviour>())
 			{
 				if (behaviour != null && behaviour.TrackableName == target)
 				{
