@@ -28,7 +28,7 @@ namespace Albetia
 
 		public override GameObject SpawnVisual()
 		{
-			TriggerHeader triggerHeader = TriggerHeader.CreateOrFind (DatabaseID, "default");
+			TriggerHeader triggerHeader = TriggerHeader.CreateOrFind (DatabaseID, string.Empty);
 			GameObject headerObject = triggerHeader.gameObject;
 
 			// Always attaches to the tracker named "default", whatever the record holds; when none
