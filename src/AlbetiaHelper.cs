@@ -9,27 +9,29 @@ namespace Albetia
 	public static class AlbetiaHelper
 	{
 		/// <summary>
-		/// A 1 x 1 plane lying on the marker (facing up), with a renderer for its material. With a
-		/// collider it can be hit by taps; without one a clickable component adds its own.
+		/// A 1 x 1 plane with a renderer for its material and a collider for taps, lying on the
+		/// marker (facing up) or, when vertical, standing up (facing the viewer).
 		/// </summary>
-		public static GameObject GetPlane(bool withCollider = true)
+		public static GameObject GetPlane(bool vertical = false)
 		{
 			GameObject plane = new GameObject("Plane");
+			Vector3[] corners = new Vector3[] { new Vector3(-0.5f, 0, -0.5f), new Vector3(0.5f, 0, -0.5f), new Vector3(0.5f, 0, 0.5f), new Vector3(-0.5f, 0, 0.5f) };
+
+			for (int i = 0; vertical && i < corners.Length; i++)
+			{
+				corners[i] = new Vector3(corners[i].x, corners[i].z, 0);
+			}
 
 			Mesh mesh = new Mesh();
-			mesh.vertices = new Vector3[] { new Vector3(-0.5f, 0, -0.5f), new Vector3(0.5f, 0, -0.5f), new Vector3(0.5f, 0, 0.5f), new Vector3(-0.5f, 0, 0.5f) };
+			mesh.vertices = corners;
 			mesh.uv = new Vector2[] { new Vector2(0, 0), new Vector2(1, 0), new Vector2(1, 1), new Vector2(0, 1) };
-			mesh.SetIndices(new int[] { 0, 2, 1, 0, 3, 2 }, MeshTopology.Triangles, 0);
+			mesh.SetIndices(vertical ? new int[] { 0, 1, 2, 0, 2, 3 } : new int[] { 0, 2, 1, 0, 3, 2 }, MeshTopology.Triangles, 0);
 			mesh.RecalculateNormals();
 			mesh.RecalculateBounds();
 
 			plane.AddComponent<MeshFilter>().mesh = mesh;
 			plane.AddComponent<MeshRenderer>();
-
-			if (withCollider)
-			{
-				plane.AddComponent<BoxCollider>().size = new Vector3(1, 0, 1);
-			}
+			plane.AddComponent<BoxCollider>().size = vertical ? new Vector3(1, 1, 0) : new Vector3(1, 0, 1);
 
 			return plane;
 		}
