@@ -73,6 +73,8 @@ namespace Albetia
 			foreach (Mesh mesh in meshList)
 			{
 				GameObject g = new GameObject("Child_" + MeshPartID);
+				// Built inactive so the tracker node wakes with its ID and renderer set.
+				g.SetActive(false);
 				MeshRenderer mr = g.AddComponent<MeshRenderer>();
 				MeshFilter mf = g.AddComponent<MeshFilter>();
 
@@ -88,6 +90,7 @@ namespace Albetia
 				trackerNode.rend = mr;
 
 				g.transform.SetParent(partRoot.transform);
+				g.SetActive(true);
 			}
 
 			return partRoot;
