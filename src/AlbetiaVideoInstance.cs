@@ -99,6 +99,11 @@ namespace Albetia
             isReady = false;
             movieMaterial.SetFloat(RENDERING_KEY, RENDERING_DISABLED_VALUE);
 
+            // The stream is gone, so its last state no longer holds; left as PLAYING, a Play or
+            // Resume after the next load would take the already-playing branch.
+            previousState = currentState;
+            currentState = VideoPlayerHelper.MediaState.NOT_READY;
+
             queueAction = QueuedAction.NULL;
         }
 
