@@ -84,6 +84,11 @@ namespace Albetia
                         {
                             AlbetiaJSON json = new AlbetiaJSON(req.DataAsText);
 
+                            // AlbetiaJSON gives a null node for text it cannot parse instead of
+                            // throwing, so that case goes to the error entry below by hand.
+                            if (json.Current.IsNullNode())
+                                throw new FormatException("The project list is not JSON.");
+
                             // The count is read once into projID, so the loop bound is fixed
                             // before any node is read.
                             for (int projID = json.Current.Count(), j = 0; j < projID; ++j)

@@ -122,11 +122,6 @@ namespace Albetia {
 
         private void OnMessageRecieved (UniWebView view, UniWebViewMessage message)
         {
-            if (rawListeners.ContainsKey(message.scheme))
-            {
-                rawListeners[message.scheme](new JSCommMessage(message));
-            }
-
             // to avoid spambacks
             if (schemaCallbacks.ContainsKey (message.scheme)) 
             {
@@ -152,6 +147,11 @@ namespace Albetia {
                         }
                     }
                 }
+            }
+
+            if (rawListeners.ContainsKey(message.scheme))
+            {
+                rawListeners[message.scheme](new JSCommMessage(message));
             }
         }
 

@@ -27,6 +27,7 @@ namespace BestHTTP
 		private CancellationTokenSource cancel;
 		private bool aborted;
 		private bool done;
+		private int generation;
 		private volatile HTTPRequestStates state;
 		private volatile HTTPResponse response;
 		private volatile Exception exception;
@@ -43,6 +44,8 @@ namespace BestHTTP
 			handler.AllowAutoRedirect = false;
 			client = new HttpClient(handler);
 			client.Timeout = System.Threading.Timeout.InfiniteTimeSpan;
+			// no kept-alive connections: a test's server on a reused port must not get a stale one
+			client.DefaultRequestHeaders.ConnectionClose = true;
 		}
 
 		public HTTPRequest(Uri uri, OnRequestFinishedDelegate callback) : this(uri, HTTPMethods.Get, callback)
@@ -101,6 +104,7 @@ namespace BestHTTP
 				}
 
 				state = HTTPRequestStates.Queued;
+				generation = UnityEngine.StandIn.Engine.Generation;
 				cancel = new CancellationTokenSource();
 			}
 
@@ -232,7 +236,7 @@ namespace BestHTTP
 
 			if (progress != null)
 			{
-				UnityEngine.StandIn.Engine.Post(() => progress(this, downloaded, length));
+				UnityEngine.StandIn.Engine.Post(() => { if (generation == UnityEngine.StandIn.Engine.Generation) progress(this, downloaded, length); });
 			}
 		}
 
@@ -253,7 +257,8 @@ namespace BestHTTP
 
 			if (callback != null)
 			{
-				UnityEngine.StandIn.Engine.Post(() => callback(this, result));
+				// an answer to a request sent before Engine.Reset belongs to a world that is gone
+				UnityEngine.StandIn.Engine.Post(() => { if (generation == UnityEngine.StandIn.Engine.Generation) callback(this, result); });
 			}
 		}
 

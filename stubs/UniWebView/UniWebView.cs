@@ -26,7 +26,7 @@ public class UniWebView : MonoBehaviour
 	public event EvalJavaScriptFinishedDelegate OnEvalJavaScriptFinished;
 	public event WebViewShouldCloseDelegate OnWebViewShouldClose;
 
-	private static readonly HttpClient Http = new HttpClient(new HttpClientHandler { UseCookies = false }) { Timeout = TimeSpan.FromSeconds(30) };
+	private static readonly HttpClient Http = new HttpClient(new HttpClientHandler { UseCookies = false, UseProxy = false }) { Timeout = TimeSpan.FromSeconds(30), DefaultRequestHeaders = { ConnectionClose = true } };
 	private static int nextShowOrder;
 
 	private readonly List<string> schemes = new List<string>();

@@ -21,6 +21,16 @@ namespace UnityEngine
 		private HttpWebRequest m_Request;
 		private bool m_Disposed;
 
+		// Each download blocks a pool thread while it waits, and Mono's HTTP stack needs pool threads
+		// of its own to complete it; with the default minimum (one per core) a few downloads at once
+		// wait for the pool to grow.
+		static WWW()
+		{
+			int workers, ports;
+			System.Threading.ThreadPool.GetMinThreads(out workers, out ports);
+			System.Threading.ThreadPool.SetMinThreads(Math.Max(workers, 32), Math.Max(ports, 32));
+		}
+
 		/// <summary>Starts a GET of url in the background; poll isDone.</summary>
 		public WWW(string url)
 		{
@@ -210,6 +220,7 @@ namespace UnityEngine
 				{
 					HttpWebRequest request = WebRequest.CreateHttp(uri);
 					request.AllowAutoRedirect = false;
+					request.KeepAlive = false;
 					// Straight to this machine, never through a configured proxy.
 					request.Proxy = null;
 					request.UserAgent = "UnityPlayer/2017.4 (stand-in)";

@@ -22,6 +22,9 @@ namespace UnityEngine.StandIn
 		static bool s_InFrame;
 		static string s_PersistentDataPath;
 
+		// Counts the Resets, so work begun before one (an HTTP answer in flight) can be dropped.
+		internal static int Generation;
+
 		// The last URL given to Application.OpenURL (null when none).
 		public static string LastOpenedURL { get; internal set; }
 
@@ -113,6 +116,7 @@ namespace UnityEngine.StandIn
 		// Destroys every live object and clears queues, coroutines, time, the PlayerPrefs cache, the screen size and input.
 		public static void Reset()
 		{
+			Generation++;
 			Lifecycle.DestroyAll(false);
 			Lifecycle.s_GameObjects.Clear();
 			Lifecycle.s_Behaviours.Clear();
