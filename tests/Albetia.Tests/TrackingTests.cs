@@ -117,6 +117,10 @@ namespace Albetia.Tests
 			Assert.False(far.activeInHierarchy);
 			Assert.InRange(near.transform.position.z, 99f, 101f);
 			Assert.InRange(near.transform.position.x, -1f, 1f);
+			// with the points of interest on, a point in front of the camera gets its label
+			s.Controller.EnableGeolocationPOI();
+			Engine.RunFrames(1);
+			Assert.Contains(Engine.GUIButtons, label => label.StartsWith("t8-far_"));
 
 			// The device walks 700 m east and turns east: the compass camera's top follows it.
 			Engine.SetLocation(47.0f, 8.0092f, 400f);

@@ -25,6 +25,9 @@ namespace UnityEngine.StandIn
 		// Counts the Resets, so work begun before one (an HTTP answer in flight) can be dropped.
 		internal static int Generation;
 
+		// The labels of the GUI buttons drawn in the last frame's OnGUI (none is ever clicked).
+		public static IList<string> GUIButtons { get { return GUI.s_Buttons.AsReadOnly(); } }
+
 		// The last URL given to Application.OpenURL (null when none).
 		public static string LastOpenedURL { get; internal set; }
 
@@ -134,6 +137,7 @@ namespace UnityEngine.StandIn
 			s_RealTime.Start();
 			PlayerPrefs.ClearCache();
 			LastOpenedURL = null;
+			GUI.s_Buttons.Clear();
 			Screen.s_Width = Screen.DefaultWidth;
 			Screen.s_Height = Screen.DefaultHeight;
 			Application.s_TargetFrameRate = -1;
@@ -166,6 +170,8 @@ namespace UnityEngine.StandIn
 				Lifecycle.RunMessage("Update");
 				CoroutineScheduler.ResumeAll();
 				Lifecycle.RunMessage("LateUpdate");
+				GUI.s_Buttons.Clear();
+				Lifecycle.RunMessage("OnGUI");
 				Lifecycle.ProcessDestroys();
 				RunPendingSceneLoad();
 			}
