@@ -166,6 +166,9 @@ public static class Scenes
 
 		Root("FrameRateLimiter").AddComponent<FrameRateLimiter>().framerate = 60;
 
+		// Placed as the scene holds it; it sends through an outside mail server, so nothing here calls it.
+		Root("MailSender").AddComponent<MailSender>();
+
 		GameObject progressObject = Root("ProgressIndicator3D", false);
 		ProgressIndicator3D progress = progressObject.AddComponent<ProgressIndicator3D>();
 		progress.progressCircle = Child(progressObject, "Circle").AddComponent<Image>();
