@@ -25,12 +25,9 @@ namespace BestHTTP
 		private readonly object gate = new object();
 		private readonly OnRequestFinishedDelegate callback;
 		private CancellationTokenSource cancel;
-		private bool aborted;
 		private bool done;
 		private int generation;
 		private volatile HTTPRequestStates state;
-		private volatile HTTPResponse response;
-		private volatile Exception exception;
 
 		static HTTPRequest()
 		{
@@ -46,10 +43,6 @@ namespace BestHTTP
 			client.Timeout = System.Threading.Timeout.InfiniteTimeSpan;
 			// no kept-alive connections: a test's server on a reused port must not get a stale one
 			client.DefaultRequestHeaders.ConnectionClose = true;
-		}
-
-		public HTTPRequest(Uri uri, OnRequestFinishedDelegate callback) : this(uri, HTTPMethods.Get, callback)
-		{
 		}
 
 		public HTTPRequest(Uri uri, HTTPMethods methodType, OnRequestFinishedDelegate callback)
@@ -71,17 +64,6 @@ namespace BestHTTP
 			get { return state; }
 		}
 
-		/// <summary>The server's answer (any status), or null when no answer came.</summary>
-		public HTTPResponse Response
-		{
-			get { return response; }
-		}
-
-		public Exception Exception
-		{
-			get { return exception; }
-		}
-
 		/// <summary>The whole request, connection and body included (default 60 s).</summary>
 		public TimeSpan Timeout { get; set; }
 
@@ -91,8 +73,6 @@ namespace BestHTTP
 		public OnDownloadProgressDelegate OnProgress { get; set; }
 
 		public bool DisableCache { get; set; }
-
-		public object Tag { get; set; }
 
 		public HTTPRequest Send()
 		{
@@ -110,40 +90,13 @@ namespace BestHTTP
 
 			if (!IsThisMachine(Uri))
 			{
-				string target = Uri == null ? "(null)" : Uri.OriginalString;
-				Finish(HTTPRequestStates.Error, null, new WebException("No network: " + target + " is not on this machine.", WebExceptionStatus.NameResolutionFailure));
+				Finish(HTTPRequestStates.Error, null);
 				return this;
 			}
 
 			CancellationToken token = cancel.Token;
 			Task.Run(() => Run(token));
 			return this;
-		}
-
-		public void Abort()
-		{
-			CancellationTokenSource source;
-
-			lock (gate)
-			{
-				if (done)
-				{
-					return;
-				}
-
-				aborted = true;
-				source = cancel;
-
-				if (state == HTTPRequestStates.Initial)
-				{
-					done = true;
-					state = HTTPRequestStates.Aborted;
-					return;
-				}
-			}
-
-			source.Cancel();
-			Finish(HTTPRequestStates.Aborted, null, null);
 		}
 
 		private async Task Run(CancellationToken token)
@@ -196,36 +149,24 @@ namespace BestHTTP
 						}
 
 						token.ThrowIfCancellationRequested();
-						HTTPResponse result = new HTTPResponse((int)answer.StatusCode, answer.ReasonPhrase, body.ToArray(), headers);
-						Finish(HTTPRequestStates.Finished, result, null);
+						HTTPResponse result = new HTTPResponse((int)answer.StatusCode, body.ToArray(), headers);
+						Finish(HTTPRequestStates.Finished, result);
 					}
 				}
 			}
 			catch (Exception e)
 			{
-				bool wasAborted;
-
-				lock (gate)
-				{
-					wasAborted = aborted;
-				}
-
-				if (wasAborted)
-				{
-					return;
-				}
-
 				if (e is TimeoutException)
 				{
-					Finish(HTTPRequestStates.ConnectionTimedOut, null, e);
+					Finish(HTTPRequestStates.ConnectionTimedOut, null);
 				}
 				else if (token.IsCancellationRequested)
 				{
-					Finish(connecting ? HTTPRequestStates.ConnectionTimedOut : HTTPRequestStates.TimedOut, null, new TimeoutException("Request timed out: " + Uri, e));
+					Finish(connecting ? HTTPRequestStates.ConnectionTimedOut : HTTPRequestStates.TimedOut, null);
 				}
 				else
 				{
-					Finish(HTTPRequestStates.Error, null, e);
+					Finish(HTTPRequestStates.Error, null);
 				}
 			}
 		}
@@ -240,7 +181,7 @@ namespace BestHTTP
 			}
 		}
 
-		private void Finish(HTTPRequestStates finalState, HTTPResponse result, Exception error)
+		private void Finish(HTTPRequestStates finalState, HTTPResponse result)
 		{
 			lock (gate)
 			{
@@ -250,8 +191,6 @@ namespace BestHTTP
 				}
 
 				done = true;
-				response = result;
-				exception = error;
 				state = finalState;
 			}
 

@@ -10,21 +10,18 @@ namespace BestHTTP
 		private readonly byte[] data;
 
 		/// <summary>An empty response (status 0, no body, no headers), as callers build for failures.</summary>
-		public HTTPResponse() : this(0, string.Empty, null, null)
+		public HTTPResponse() : this(0, null, null)
 		{
 		}
 
-		internal HTTPResponse(int statusCode, string message, byte[] data, Dictionary<string, List<string>> headers)
+		internal HTTPResponse(int statusCode, byte[] data, Dictionary<string, List<string>> headers)
 		{
 			StatusCode = statusCode;
-			Message = message ?? string.Empty;
 			this.data = data;
 			this.headers = headers ?? new Dictionary<string, List<string>>();
 		}
 
 		public int StatusCode { get; private set; }
-
-		public string Message { get; private set; }
 
 		public bool IsSuccess
 		{
@@ -70,24 +67,6 @@ namespace BestHTTP
 		public Dictionary<string, List<string>> Headers
 		{
 			get { return headers; }
-		}
-
-		public List<string> GetHeaderValues(string name)
-		{
-			List<string> values;
-
-			if (name == null || !headers.TryGetValue(name.ToLowerInvariant(), out values))
-			{
-				return null;
-			}
-
-			return values;
-		}
-
-		public string GetFirstHeaderValue(string name)
-		{
-			List<string> values = GetHeaderValues(name);
-			return values != null && values.Count > 0 ? values[0] : null;
 		}
 	}
 }

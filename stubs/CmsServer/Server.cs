@@ -57,11 +57,6 @@ namespace CmsServer
 			get { return "http://127.0.0.1:" + Port + "/"; }
 		}
 
-		public string ContentRoot
-		{
-			get { return root; }
-		}
-
 		public void Start()
 		{
 			lock (gate)

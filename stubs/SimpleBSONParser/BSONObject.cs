@@ -72,30 +72,5 @@ namespace SimpleBSONParser
 				return container == null ? 0 : container.Count;
 			}
 		}
-
-		public bool ContainsKey(string key)
-		{
-			JObject obj = token as JObject;
-			return obj != null && key != null && obj[key] != null;
-		}
-
-		public ICollection<string> Keys
-		{
-			get
-			{
-				List<string> keys = new List<string>();
-				JObject obj = token as JObject;
-
-				if (obj != null)
-				{
-					foreach (JProperty property in obj.Properties())
-					{
-						keys.Add(property.Name);
-					}
-				}
-
-				return keys;
-			}
-		}
 	}
 }

@@ -14,18 +14,6 @@ namespace SimpleJSON
 			this.obj = obj;
 		}
 
-		/// <summary>Property names in document order.</summary>
-		public IEnumerable<string> Keys
-		{
-			get
-			{
-				foreach (JProperty property in obj.Properties())
-				{
-					yield return property.Name;
-				}
-			}
-		}
-
 		public IEnumerator<KeyValuePair<string, JSONNode>> GetEnumerator()
 		{
 			foreach (JProperty property in obj.Properties())

@@ -21,11 +21,6 @@ namespace SimpleJSON
 			this.token = token;
 		}
 
-		internal JToken Token
-		{
-			get { return token; }
-		}
-
 		internal static JSONNode Wrap(JToken token)
 		{
 			if (token == null)
@@ -193,12 +188,6 @@ namespace SimpleJSON
 		public JSONArray AsArray
 		{
 			get { return this as JSONArray; }
-		}
-
-		/// <summary>This node as an object, or null when it is not an object.</summary>
-		public JSONClass AsObject
-		{
-			get { return this as JSONClass; }
 		}
 
 		/// <summary>JSON text of the node ("" for a missing node), readable again by JSON.Parse.</summary>

@@ -42,8 +42,6 @@ public class UniWebView : MonoBehaviour
 	public string Url { get; private set; }
 	public bool IsShown { get; private set; }
 	public bool ToolBarShown { get; private set; }
-	public bool ShowSpinnerWhenLoading { get; private set; }
-	public Color BackgroundColor { get; private set; }
 
 	internal int ShowOrder { get; private set; }
 
@@ -76,14 +74,13 @@ public class UniWebView : MonoBehaviour
 	{
 	}
 
+	// Nothing is drawn, so neither the colour nor the spinner setting is kept.
 	public void SetBackgroundColor(Color color)
 	{
-		BackgroundColor = color;
 	}
 
 	public void SetShowSpinnerWhenLoading(bool show)
 	{
-		ShowSpinnerWhenLoading = show;
 	}
 
 	public void Show()

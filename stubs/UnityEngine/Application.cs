@@ -44,16 +44,6 @@ namespace UnityEngine
 			get { return RuntimePlatform.LinuxPlayer; }
 		}
 
-		public static bool isEditor
-		{
-			get { return false; }
-		}
-
-		public static bool isPlaying
-		{
-			get { return true; }
-		}
-
 		public static int targetFrameRate
 		{
 			get { return s_TargetFrameRate; }

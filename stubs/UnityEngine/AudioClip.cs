@@ -1,18 +1,15 @@
-// Stand-in for Unity's UnityEngine.AudioClip (engine stand-in; sample data kept in memory, never played aloud).
+// Stand-in for Unity's UnityEngine.AudioClip (engine stand-in; its length and format only: nothing plays or reads the samples, so none are kept).
 using System;
 
 namespace UnityEngine
 {
 	public sealed class AudioClip : Object
 	{
-		private float[] m_Data = new float[0];
-
 		private AudioClip()
 		{
 		}
 
 		public int samples { get; private set; }
-		public int channels { get; private set; }
 		public int frequency { get; private set; }
 
 		/// <summary>Length in seconds.</summary>
@@ -35,40 +32,14 @@ namespace UnityEngine
 			AudioClip clip = new AudioClip();
 			clip.name = name;
 			clip.samples = lengthSamples;
-			clip.channels = channels;
 			clip.frequency = frequency;
-			clip.m_Data = new float[lengthSamples * channels];
 			return clip;
 		}
 
-		/// <summary>Writes interleaved samples starting at sample frame offsetSamples (wrapping at the end of the clip).</summary>
+		/// <summary>Accepts interleaved samples starting at sample frame offsetSamples (false for no data or an offset outside the clip).</summary>
 		public bool SetData(float[] data, int offsetSamples)
 		{
-			if (data == null || offsetSamples < 0 || offsetSamples >= samples)
-			{
-				return false;
-			}
-			int start = offsetSamples * channels;
-			for (int i = 0; i < data.Length; i++)
-			{
-				m_Data[(start + i) % m_Data.Length] = data[i];
-			}
-			return true;
-		}
-
-		/// <summary>Reads interleaved samples starting at sample frame offsetSamples (wrapping at the end of the clip).</summary>
-		public bool GetData(float[] data, int offsetSamples)
-		{
-			if (data == null || offsetSamples < 0 || offsetSamples >= samples)
-			{
-				return false;
-			}
-			int start = offsetSamples * channels;
-			for (int i = 0; i < data.Length; i++)
-			{
-				data[i] = m_Data[(start + i) % m_Data.Length];
-			}
-			return true;
+			return data != null && offsetSamples >= 0 && offsetSamples < samples;
 		}
 	}
 }

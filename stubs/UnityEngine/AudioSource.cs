@@ -8,19 +8,10 @@ namespace UnityEngine
 		// Play position at m_StartTime (game time) while playing, or the held position otherwise.
 		private float m_Offset;
 		private float m_StartTime;
-		private float m_Volume = 1f;
 
 		public AudioClip clip { get; set; }
 		public bool loop { get; set; }
-		public bool mute { get; set; }
-		public bool playOnAwake { get; set; } = true;
 		public float pitch { get; set; } = 1f;
-
-		public float volume
-		{
-			get { return m_Volume; }
-			set { m_Volume = Mathf.Clamp01(value); }
-		}
 
 		public bool isPlaying
 		{

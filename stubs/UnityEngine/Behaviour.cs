@@ -19,11 +19,6 @@ namespace UnityEngine
 			}
 		}
 
-		public bool isActiveAndEnabled
-		{
-			get { return m_Enabled && !m_Destroyed && (object)m_GameObject != null && m_GameObject.activeInHierarchy; }
-		}
-
 		internal virtual void EnabledChanged()
 		{
 		}

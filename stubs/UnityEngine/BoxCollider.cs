@@ -55,27 +55,6 @@ namespace UnityEngine
 			}
 		}
 
-		public override Bounds bounds
-		{
-			get
-			{
-				Transform t = transform;
-				Vector3 min = new Vector3(float.PositiveInfinity, float.PositiveInfinity, float.PositiveInfinity);
-				Vector3 max = new Vector3(float.NegativeInfinity, float.NegativeInfinity, float.NegativeInfinity);
-				for (int i = 0; i < 8; i++)
-				{
-					Vector3 corner = new Vector3(
-						m_Center.x + ((i & 1) == 0 ? -0.5f : 0.5f) * m_Size.x,
-						m_Center.y + ((i & 2) == 0 ? -0.5f : 0.5f) * m_Size.y,
-						m_Center.z + ((i & 4) == 0 ? -0.5f : 0.5f) * m_Size.z);
-					Vector3 world = t.TransformPoint(corner);
-					min = new Vector3(Math.Min(min.x, world.x), Math.Min(min.y, world.y), Math.Min(min.z, world.z));
-					max = new Vector3(Math.Max(max.x, world.x), Math.Max(max.y, world.y), Math.Max(max.z, world.z));
-				}
-				return new Bounds((min + max) * 0.5f, max - min);
-			}
-		}
-
 		// Slab test in the box's local space; the ray's parameter is the same there, so it is the world distance.
 		internal override bool IntersectRay(Ray ray, out RaycastHit hit)
 		{
@@ -90,7 +69,6 @@ namespace UnityEngine
 			double tMin = double.NegativeInfinity;
 			double tMax = double.PositiveInfinity;
 			int entryAxis = -1;
-			float entrySign = 0f;
 			for (int axis = 0; axis < 3; axis++)
 			{
 				if (float.IsNaN(o[axis]) || float.IsInfinity(o[axis]) || float.IsNaN(d[axis]) || float.IsInfinity(d[axis]))
@@ -109,19 +87,16 @@ namespace UnityEngine
 				}
 				double t1 = (low - o[axis]) / d[axis];
 				double t2 = (high - o[axis]) / d[axis];
-				float sign = -1f;
 				if (t1 > t2)
 				{
 					double swap = t1;
 					t1 = t2;
 					t2 = swap;
-					sign = 1f;
 				}
 				if (t1 > tMin)
 				{
 					tMin = t1;
 					entryAxis = axis;
-					entrySign = sign;
 				}
 				tMax = Math.Min(tMax, t2);
 				if (tMin > tMax)
@@ -133,10 +108,7 @@ namespace UnityEngine
 			{
 				return false;
 			}
-			Vector3 localNormal = new Vector3(entryAxis == 0 ? entrySign : 0f, entryAxis == 1 ? entrySign : 0f, entryAxis == 2 ? entrySign : 0f);
 			hit.m_Distance = (float)tMin;
-			hit.m_Point = ray.GetPoint((float)tMin);
-			hit.m_Normal = t.TransformDirection(localNormal);
 			hit.m_Collider = this;
 			return true;
 		}

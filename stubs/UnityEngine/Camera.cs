@@ -8,8 +8,6 @@ namespace UnityEngine
 	{
 		float m_FieldOfView = 60f;
 		float m_NearClipPlane = 0.3f;
-		float m_FarClipPlane = 1000f;
-		float m_Depth;
 		float m_Aspect = -1f;
 
 		// The first enabled camera of an active GameObject (there are no tags).
@@ -29,50 +27,11 @@ namespace UnityEngine
 			}
 		}
 
-		public float fieldOfView
-		{
-			get { return m_FieldOfView; }
-			set { m_FieldOfView = value; }
-		}
-
-		public float nearClipPlane
-		{
-			get { return m_NearClipPlane; }
-			set { m_NearClipPlane = value; }
-		}
-
-		public float farClipPlane
-		{
-			get { return m_FarClipPlane; }
-			set { m_FarClipPlane = value; }
-		}
-
-		public float depth
-		{
-			get { return m_Depth; }
-			set { m_Depth = value; }
-		}
-
 		// Screen's width / height unless set.
 		public float aspect
 		{
 			get { return m_Aspect > 0f ? m_Aspect : (float)Screen.width / Math.Max(1, Screen.height); }
 			set { m_Aspect = value; }
-		}
-
-		public void ResetAspect()
-		{
-			m_Aspect = -1f;
-		}
-
-		public int pixelWidth
-		{
-			get { return Screen.width; }
-		}
-
-		public int pixelHeight
-		{
-			get { return Screen.height; }
 		}
 
 		float TanHalfFov

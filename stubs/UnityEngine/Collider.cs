@@ -11,11 +11,6 @@ namespace UnityEngine
 			set { m_Enabled = value; }
 		}
 
-		public virtual Bounds bounds
-		{
-			get { return new Bounds(transform.position, new Vector3(0f, 0f, 0f)); }
-		}
-
 		// A hit where the ray enters the shape (a ray starting inside does not hit it).
 		internal virtual bool IntersectRay(Ray ray, out RaycastHit hit)
 		{

@@ -72,17 +72,5 @@ namespace UnityEngine
 		{
 			return byte.Parse(s.Substring(at, 2), NumberStyles.HexNumber, CultureInfo.InvariantCulture);
 		}
-
-		public static string ToHtmlStringRGB(Color color)
-		{
-			Color32 c = color;
-			return string.Format("{0:X2}{1:X2}{2:X2}", c.r, c.g, c.b);
-		}
-
-		public static string ToHtmlStringRGBA(Color color)
-		{
-			Color32 c = color;
-			return string.Format("{0:X2}{1:X2}{2:X2}{3:X2}", c.r, c.g, c.b, c.a);
-		}
 	}
 }

@@ -1,4 +1,4 @@
-// Stand-in for Unity's UnityEngine.YieldInstruction, Coroutine, WaitForSeconds and CustomYieldInstruction.
+// Stand-in for Unity's UnityEngine.YieldInstruction, Coroutine and WaitForSeconds.
 using System.Collections;
 using System.Collections.Generic;
 
@@ -11,7 +11,6 @@ namespace UnityEngine
 	public sealed class Coroutine : YieldInstruction
 	{
 		internal MonoBehaviour m_Owner;
-		internal IEnumerator m_Routine;
 		internal readonly Stack<IEnumerator> m_Stack = new Stack<IEnumerator>();
 		internal bool m_Done;
 
@@ -33,25 +32,6 @@ namespace UnityEngine
 		public WaitForSeconds(float seconds)
 		{
 			m_Seconds = seconds;
-		}
-	}
-
-	public abstract class CustomYieldInstruction : IEnumerator
-	{
-		public abstract bool keepWaiting { get; }
-
-		public object Current
-		{
-			get { return null; }
-		}
-
-		public bool MoveNext()
-		{
-			return keepWaiting;
-		}
-
-		public virtual void Reset()
-		{
 		}
 	}
 }

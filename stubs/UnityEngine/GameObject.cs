@@ -10,22 +10,9 @@ namespace UnityEngine
 		internal readonly List<Component> m_Components = new List<Component>();
 		internal Transform m_Transform;
 		internal bool m_ActiveSelf = true;
-		internal bool m_DontDestroyOnLoad;
-
-		public GameObject() : this("New Game Object")
-		{
-		}
 
 		public GameObject(string name) : this(name, true)
 		{
-		}
-
-		public GameObject(string name, params Type[] components) : this(name, true)
-		{
-			foreach (Type type in components)
-			{
-				AddComponent(type);
-			}
 		}
 
 		internal GameObject(string name, bool register)
@@ -105,18 +92,6 @@ namespace UnityEngine
 				}
 			}
 			return default(T);
-		}
-
-		public Component GetComponent(Type type)
-		{
-			foreach (Component component in m_Components)
-			{
-				if (type.IsInstanceOfType(component))
-				{
-					return component;
-				}
-			}
-			return null;
 		}
 
 		public T[] GetComponents<T>()

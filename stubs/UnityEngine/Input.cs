@@ -15,12 +15,7 @@ namespace UnityEngine
 
 	public struct Touch
 	{
-		public int fingerId { get; set; }
 		public Vector2 position { get; set; }
-		public Vector2 rawPosition { get; set; }
-		public Vector2 deltaPosition { get; set; }
-		public float deltaTime { get; set; }
-		public int tapCount { get; set; }
 		public TouchPhase phase { get; set; }
 	}
 
@@ -30,17 +25,12 @@ namespace UnityEngine
 		{
 			attitude = Quaternion.identity;
 			gravity = new Vector3(0f, 0f, -1f);
-			updateInterval = 1f / 60f;
 		}
 
 		public bool enabled { get; set; }
-		public float updateInterval { get; set; }
 		/// <summary>The device lies still, face up: no rotation, gravity along -Z (in g).</summary>
 		public Quaternion attitude { get; internal set; }
 		public Vector3 gravity { get; internal set; }
-		public Vector3 rotationRate { get { return Vector3.zero; } }
-		public Vector3 rotationRateUnbiased { get { return Vector3.zero; } }
-		public Vector3 userAcceleration { get { return Vector3.zero; } }
 	}
 
 	public class Compass
@@ -51,8 +41,6 @@ namespace UnityEngine
 
 		public bool enabled { get; set; }
 		public float trueHeading { get; internal set; }
-		public float magneticHeading { get; internal set; }
-		public float headingAccuracy { get; internal set; }
 		/// <summary>Magnetic field in microteslas, in device axes.</summary>
 		public Vector3 rawVector { get; internal set; }
 		/// <summary>Time of the last heading update in seconds since 1970, as Unity's; 0 before any.</summary>
@@ -71,17 +59,9 @@ namespace UnityEngine
 	{
 		internal float m_Latitude;
 		internal float m_Longitude;
-		internal float m_Altitude;
-		internal float m_HorizontalAccuracy;
-		internal float m_VerticalAccuracy;
-		internal double m_Timestamp;
 
 		public float latitude { get { return m_Latitude; } }
 		public float longitude { get { return m_Longitude; } }
-		public float altitude { get { return m_Altitude; } }
-		public float horizontalAccuracy { get { return m_HorizontalAccuracy; } }
-		public float verticalAccuracy { get { return m_VerticalAccuracy; } }
-		public double timestamp { get { return m_Timestamp; } }
 	}
 
 	public class LocationService
@@ -93,28 +73,11 @@ namespace UnityEngine
 		{
 		}
 
-		public bool isEnabledByUser { get { return true; } }
-
 		public LocationServiceStatus status { get; private set; }
 
 		public void Start()
 		{
-			Start(10f, 10f);
-		}
-
-		public void Start(float desiredAccuracyInMeters)
-		{
-			Start(desiredAccuracyInMeters, 10f);
-		}
-
-		public void Start(float desiredAccuracyInMeters, float updateDistanceInMeters)
-		{
 			status = LocationServiceStatus.Running;
-		}
-
-		public void Stop()
-		{
-			status = LocationServiceStatus.Stopped;
 		}
 
 		/// <summary>The last fix while the service runs; before a fix (or when stopped) all zero.</summary>
@@ -130,14 +93,10 @@ namespace UnityEngine
 			}
 		}
 
-		internal void SetFix(float latitude, float longitude, float altitude, double timestamp)
+		internal void SetFix(float latitude, float longitude)
 		{
 			m_Fix.m_Latitude = latitude;
 			m_Fix.m_Longitude = longitude;
-			m_Fix.m_Altitude = altitude;
-			m_Fix.m_HorizontalAccuracy = 5f;
-			m_Fix.m_VerticalAccuracy = 5f;
-			m_Fix.m_Timestamp = timestamp;
 			m_HasFix = true;
 		}
 
@@ -169,11 +128,6 @@ namespace UnityEngine
 		public static int touchCount
 		{
 			get { return Current().Count; }
-		}
-
-		public static Touch[] touches
-		{
-			get { return Current().ToArray(); }
 		}
 
 		public static Touch GetTouch(int index)
@@ -215,11 +169,8 @@ namespace UnityEngine
 					return;
 				}
 				Touch touch = new Touch();
-				touch.fingerId = count;
 				touch.position = position;
-				touch.rawPosition = position;
 				touch.phase = TouchPhase.Began;
-				touch.tapCount = 1;
 				s_Touches.Add(new KeyValuePair<int, Touch>(frame, touch));
 			}
 		}

@@ -10,9 +10,7 @@ namespace UnityEngine
 
 		private readonly Dictionary<string, float> m_Floats = new Dictionary<string, float>();
 		private readonly Dictionary<string, Color> m_Colors = new Dictionary<string, Color>();
-		private readonly Dictionary<string, Vector4> m_Vectors = new Dictionary<string, Vector4>();
 		private readonly Dictionary<string, Texture> m_Textures = new Dictionary<string, Texture>();
-		private readonly Dictionary<string, Vector2> m_TextureOffsets = new Dictionary<string, Vector2>();
 		private readonly Dictionary<string, Vector2> m_TextureScales = new Dictionary<string, Vector2>();
 
 		// The renderer whose instance this material is (Renderer.material copies a material it doesn't own).
@@ -27,17 +25,13 @@ namespace UnityEngine
 		{
 			shader = source.shader;
 			name = source.name;
-			renderQueue = source.renderQueue;
 			foreach (KeyValuePair<string, float> p in source.m_Floats) m_Floats[p.Key] = p.Value;
 			foreach (KeyValuePair<string, Color> p in source.m_Colors) m_Colors[p.Key] = p.Value;
-			foreach (KeyValuePair<string, Vector4> p in source.m_Vectors) m_Vectors[p.Key] = p.Value;
 			foreach (KeyValuePair<string, Texture> p in source.m_Textures) m_Textures[p.Key] = p.Value;
-			foreach (KeyValuePair<string, Vector2> p in source.m_TextureOffsets) m_TextureOffsets[p.Key] = p.Value;
 			foreach (KeyValuePair<string, Vector2> p in source.m_TextureScales) m_TextureScales[p.Key] = p.Value;
 		}
 
 		public Shader shader { get; set; }
-		public int renderQueue { get; set; }
 
 		public Color color
 		{
@@ -51,43 +45,23 @@ namespace UnityEngine
 			set { SetTexture(MainTex, value); }
 		}
 
-		public Vector2 mainTextureOffset
-		{
-			get { return GetTextureOffset(MainTex); }
-			set { SetTextureOffset(MainTex, value); }
-		}
-
 		public Vector2 mainTextureScale
 		{
 			get { return GetTextureScale(MainTex); }
 			set { SetTextureScale(MainTex, value); }
 		}
 
-		/// <summary>True for the built-in _Color and _MainTex and for any property set on this material.</summary>
-		public bool HasProperty(string propertyName)
-		{
-			return propertyName == MainColor || propertyName == MainTex
-				|| m_Floats.ContainsKey(propertyName) || m_Colors.ContainsKey(propertyName) || m_Vectors.ContainsKey(propertyName)
-				|| m_Textures.ContainsKey(propertyName) || m_TextureOffsets.ContainsKey(propertyName) || m_TextureScales.ContainsKey(propertyName);
-		}
-
 		public void SetFloat(string propertyName, float value) { m_Floats[propertyName] = value; }
-		public void SetInt(string propertyName, int value) { m_Floats[propertyName] = value; }
 		public void SetColor(string propertyName, Color value) { m_Colors[propertyName] = value; }
-		public void SetVector(string propertyName, Vector4 value) { m_Vectors[propertyName] = value; }
 		public void SetTexture(string propertyName, Texture value) { m_Textures[propertyName] = value; }
-		public void SetTextureOffset(string propertyName, Vector2 value) { m_TextureOffsets[propertyName] = value; }
+		// Nothing reads a texture offset back, so none is kept.
+		public void SetTextureOffset(string propertyName, Vector2 value) { }
 		public void SetTextureScale(string propertyName, Vector2 value) { m_TextureScales[propertyName] = value; }
 
 		public float GetFloat(string propertyName)
 		{
 			float v;
 			return m_Floats.TryGetValue(propertyName, out v) ? v : 0f;
-		}
-
-		public int GetInt(string propertyName)
-		{
-			return (int)GetFloat(propertyName);
 		}
 
 		// An unset _Color reads white, as the standard shaders default it; other colours read clear.
@@ -101,22 +75,10 @@ namespace UnityEngine
 			return propertyName == MainColor ? new Color(1f, 1f, 1f, 1f) : new Color(0f, 0f, 0f, 0f);
 		}
 
-		public Vector4 GetVector(string propertyName)
-		{
-			Vector4 v;
-			return m_Vectors.TryGetValue(propertyName, out v) ? v : new Vector4(0f, 0f, 0f, 0f);
-		}
-
 		public Texture GetTexture(string propertyName)
 		{
 			Texture v;
 			return m_Textures.TryGetValue(propertyName, out v) ? v : null;
-		}
-
-		public Vector2 GetTextureOffset(string propertyName)
-		{
-			Vector2 v;
-			return m_TextureOffsets.TryGetValue(propertyName, out v) ? v : new Vector2(0f, 0f);
 		}
 
 		public Vector2 GetTextureScale(string propertyName)

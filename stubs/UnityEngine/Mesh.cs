@@ -1,5 +1,4 @@
 // Stand-in for Unity's UnityEngine.Mesh and MeshTopology (engine stand-in; vertex data kept in memory, nothing renders).
-using System;
 using System.Collections.Generic;
 
 namespace UnityEngine
@@ -17,10 +16,8 @@ namespace UnityEngine
 	{
 		private Vector3[] m_Vertices = new Vector3[0];
 		private Vector3[] m_Normals = new Vector3[0];
-		private Vector4[] m_Tangents = new Vector4[0];
 		private Vector2[] m_UV = new Vector2[0];
 		private Vector2[] m_UV2 = new Vector2[0];
-		private Color[] m_Colors = new Color[0];
 		private readonly List<int[]> m_Indices = new List<int[]>();
 		private readonly List<MeshTopology> m_Topologies = new List<MeshTopology>();
 		private Bounds m_Bounds;
@@ -34,10 +31,8 @@ namespace UnityEngine
 
 		public Vector3[] vertices { get { return (Vector3[])m_Vertices.Clone(); } set { m_Vertices = Copy(value); } }
 		public Vector3[] normals { get { return (Vector3[])m_Normals.Clone(); } set { m_Normals = Channel(value, "normals"); } }
-		public Vector4[] tangents { get { return (Vector4[])m_Tangents.Clone(); } set { m_Tangents = Channel(value, "tangents"); } }
 		public Vector2[] uv { get { return (Vector2[])m_UV.Clone(); } set { m_UV = Channel(value, "uv"); } }
 		public Vector2[] uv2 { get { return (Vector2[])m_UV2.Clone(); } set { m_UV2 = Channel(value, "uv2"); } }
-		public Color[] colors { get { return (Color[])m_Colors.Clone(); } set { m_Colors = Channel(value, "colors"); } }
 
 		public int vertexCount { get { return m_Vertices.Length; } }
 
@@ -94,17 +89,6 @@ namespace UnityEngine
 			}
 		}
 
-		public int[] GetTriangles(int submesh)
-		{
-			CheckSubmesh(submesh);
-			return m_Topologies[submesh] == MeshTopology.Triangles ? Copy(m_Indices[submesh]) : new int[0];
-		}
-
-		public void SetTriangles(int[] triangles, int submesh)
-		{
-			SetIndices(triangles, MeshTopology.Triangles, submesh);
-		}
-
 		public void SetIndices(int[] indices, MeshTopology topology, int submesh)
 		{
 			SetIndices(indices, topology, submesh, true);
@@ -132,31 +116,6 @@ namespace UnityEngine
 			{
 				RecalculateBounds();
 			}
-		}
-
-		public int[] GetIndices(int submesh)
-		{
-			CheckSubmesh(submesh);
-			return Copy(m_Indices[submesh]);
-		}
-
-		public MeshTopology GetTopology(int submesh)
-		{
-			CheckSubmesh(submesh);
-			return m_Topologies[submesh];
-		}
-
-		public void Clear()
-		{
-			m_Vertices = new Vector3[0];
-			m_Normals = new Vector3[0];
-			m_Tangents = new Vector4[0];
-			m_UV = new Vector2[0];
-			m_UV2 = new Vector2[0];
-			m_Colors = new Color[0];
-			m_Indices.Clear();
-			m_Topologies.Clear();
-			m_Bounds = new Bounds();
 		}
 
 		public void RecalculateBounds()
@@ -222,10 +181,8 @@ namespace UnityEngine
 			copy.name = name;
 			copy.m_Vertices = Copy(m_Vertices);
 			copy.m_Normals = Copy(m_Normals);
-			copy.m_Tangents = Copy(m_Tangents);
 			copy.m_UV = Copy(m_UV);
 			copy.m_UV2 = Copy(m_UV2);
-			copy.m_Colors = Copy(m_Colors);
 			for (int i = 0; i < m_Indices.Count; i++)
 			{
 				copy.m_Indices.Add(Copy(m_Indices[i]));
@@ -267,14 +224,6 @@ namespace UnityEngine
 				return new T[0];
 			}
 			return Copy(value);
-		}
-
-		private void CheckSubmesh(int submesh)
-		{
-			if (submesh < 0 || submesh >= m_Indices.Count)
-			{
-				throw new IndexOutOfRangeException("Submesh index out of bounds.");
-			}
 		}
 
 		private static T[] Copy<T>(T[] value)

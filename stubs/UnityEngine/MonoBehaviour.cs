@@ -30,25 +30,5 @@ namespace UnityEngine
 		{
 			return CoroutineScheduler.Start(this, routine);
 		}
-
-		public void StopCoroutine(Coroutine routine)
-		{
-			CoroutineScheduler.Stop(routine);
-		}
-
-		public void StopCoroutine(IEnumerator routine)
-		{
-			CoroutineScheduler.Stop(this, routine);
-		}
-
-		public void StopAllCoroutines()
-		{
-			CoroutineScheduler.StopAll(this);
-		}
-
-		public static void print(object message)
-		{
-			Debug.Log(message);
-		}
 	}
 }

@@ -41,11 +41,6 @@ namespace UnityEngine
 			}
 		}
 
-		public int GetInstanceID()
-		{
-			return m_InstanceId;
-		}
-
 		internal void NewInstanceId()
 		{
 			m_InstanceId = System.Threading.Interlocked.Increment(ref s_NextInstanceId);
@@ -128,11 +123,6 @@ namespace UnityEngine
 			Lifecycle.DestroyNow(obj);
 		}
 
-		public static void DestroyImmediate(Object obj, bool allowDestroyingAssets)
-		{
-			Lifecycle.DestroyNow(obj);
-		}
-
 		public static Object Instantiate(Object original)
 		{
 			if (original == null)
@@ -145,29 +135,6 @@ namespace UnityEngine
 		public static T Instantiate<T>(T original) where T : Object
 		{
 			return (T)Instantiate((Object)original);
-		}
-
-		public static void DontDestroyOnLoad(Object target)
-		{
-			if (target == null)
-			{
-				return;
-			}
-			GameObject go = target as GameObject;
-			if ((object)go == null && target is Component)
-			{
-				go = ((Component)target).m_GameObject;
-			}
-			if ((object)go == null)
-			{
-				return;
-			}
-			if ((object)go.transform.m_Parent != null)
-			{
-				Debug.LogWarning("DontDestroyOnLoad only works for root GameObjects or components on root GameObjects.");
-				return;
-			}
-			go.m_DontDestroyOnLoad = true;
 		}
 
 		public static T FindObjectOfType<T>() where T : Object
@@ -192,11 +159,6 @@ namespace UnityEngine
 				return candidate;
 			}
 			return null;
-		}
-
-		public static Object[] FindObjectsOfType(Type type)
-		{
-			return new List<Object>(Lifecycle.LiveObjects(type, false)).ToArray();
 		}
 	}
 }

@@ -18,16 +18,6 @@ namespace UnityEngine
 			return hits.Length > 0;
 		}
 
-		public static bool Raycast(Ray ray, float maxDistance)
-		{
-			return RaycastAll(ray, maxDistance).Length > 0;
-		}
-
-		public static RaycastHit[] RaycastAll(Ray ray)
-		{
-			return RaycastAll(ray, float.PositiveInfinity);
-		}
-
 		// Every hit within maxDistance, nearest first.
 		public static RaycastHit[] RaycastAll(Ray ray, float maxDistance)
 		{

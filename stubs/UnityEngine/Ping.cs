@@ -7,19 +7,12 @@ namespace UnityEngine
 
 		public Ping(string address)
 		{
-			ip = address;
 			m_Local = LocalNetwork.IsLocalHost(address);
 		}
-
-		public string ip { get; private set; }
 
 		public bool isDone { get { return true; } }
 
 		/// <summary>Round trip in milliseconds: 0 for this machine, -1 (no answer) for any other address.</summary>
 		public int time { get { return m_Local ? 0 : -1; } }
-
-		public void DestroyPing()
-		{
-		}
 	}
 }

@@ -1,5 +1,4 @@
 // Stand-in for Unity's UnityEngine.PlayerPrefs (kept in "PlayerPrefs.txt" under persistentDataPath; written by Save).
-using System;
 using System.Collections.Generic;
 using System.Globalization;
 using System.IO;
@@ -12,18 +11,13 @@ namespace UnityEngine
 	{
 		const string FileName = "PlayerPrefs.txt";
 
-		static Dictionary<string, object> s_Values;
+		static Dictionary<string, int> s_Values;
 		static string s_LoadedFrom;
-
-		public static int GetInt(string key)
-		{
-			return GetInt(key, 0);
-		}
 
 		public static int GetInt(string key, int defaultValue)
 		{
-			object value;
-			return Values.TryGetValue(key, out value) && value is int ? (int)value : defaultValue;
+			int value;
+			return Values.TryGetValue(key, out value) ? value : defaultValue;
 		}
 
 		public static void SetInt(string key, int value)
@@ -31,77 +25,13 @@ namespace UnityEngine
 			Values[key] = value;
 		}
 
-		public static float GetFloat(string key)
-		{
-			return GetFloat(key, 0f);
-		}
-
-		public static float GetFloat(string key, float defaultValue)
-		{
-			object value;
-			return Values.TryGetValue(key, out value) && value is float ? (float)value : defaultValue;
-		}
-
-		public static void SetFloat(string key, float value)
-		{
-			Values[key] = value;
-		}
-
-		public static string GetString(string key)
-		{
-			return GetString(key, "");
-		}
-
-		public static string GetString(string key, string defaultValue)
-		{
-			object value;
-			return Values.TryGetValue(key, out value) && value is string ? (string)value : defaultValue;
-		}
-
-		public static void SetString(string key, string value)
-		{
-			Values[key] = value ?? "";
-		}
-
-		public static bool HasKey(string key)
-		{
-			return Values.ContainsKey(key);
-		}
-
-		public static void DeleteKey(string key)
-		{
-			Values.Remove(key);
-		}
-
-		public static void DeleteAll()
-		{
-			Values.Clear();
-		}
-
-		// One line a key: type letter (i, f, s), tab, escaped key, tab, escaped value.
+		// One line a key: type letter i, tab, escaped key, tab, value.
 		public static void Save()
 		{
 			StringBuilder text = new StringBuilder();
-			foreach (KeyValuePair<string, object> entry in Values)
+			foreach (KeyValuePair<string, int> entry in Values)
 			{
-				string type;
-				string value;
-				if (entry.Value is int)
-				{
-					type = "i";
-					value = ((int)entry.Value).ToString(CultureInfo.InvariantCulture);
-				}
-				else if (entry.Value is float)
-				{
-					type = "f";
-					value = ((float)entry.Value).ToString("R", CultureInfo.InvariantCulture);
-				}
-				else
-				{
-					type = "s";
-					value = (string)entry.Value;
-				}
-				text.Append(type).Append('\t').Append(Escape(entry.Key)).Append('\t').Append(Escape(value)).Append('\n');
+				text.Append("i\t").Append(Escape(entry.Key)).Append('\t').Append(entry.Value.ToString(CultureInfo.InvariantCulture)).Append('\n');
 			}
 			File.WriteAllText(Path.Combine(s_LoadedFrom, FileName), text.ToString(), new UTF8Encoding(false));
 		}
@@ -113,7 +43,7 @@ namespace UnityEngine
 		}
 
 		// Loaded lazily from the current persistentDataPath (again when that path changes).
-		static Dictionary<string, object> Values
+		static Dictionary<string, int> Values
 		{
 			get
 			{
@@ -127,9 +57,9 @@ namespace UnityEngine
 			}
 		}
 
-		static Dictionary<string, object> Load(string path)
+		static Dictionary<string, int> Load(string path)
 		{
-			Dictionary<string, object> values = new Dictionary<string, object>();
+			Dictionary<string, int> values = new Dictionary<string, int>();
 			if (!File.Exists(path))
 			{
 				return values;
@@ -141,21 +71,10 @@ namespace UnityEngine
 				{
 					continue;
 				}
-				string key = Unescape(parts[1]);
-				string value = Unescape(parts[2]);
-				int intValue;
-				float floatValue;
-				if (parts[0] == "i" && int.TryParse(value, NumberStyles.Integer, CultureInfo.InvariantCulture, out intValue))
+				int value;
+				if (parts[0] == "i" && int.TryParse(parts[2], NumberStyles.Integer, CultureInfo.InvariantCulture, out value))
 				{
-					values[key] = intValue;
-				}
-				else if (parts[0] == "f" && float.TryParse(value, NumberStyles.Float, CultureInfo.InvariantCulture, out floatValue))
-				{
-					values[key] = floatValue;
-				}
-				else if (parts[0] == "s")
-				{
-					values[key] = value;
+					values[Unescape(parts[1])] = value;
 				}
 			}
 			return values;

@@ -6,14 +6,6 @@ namespace UnityEngine
 		static System.Random s_Random = new System.Random();
 		static readonly object s_Lock = new object();
 
-		public static void InitState(int seed)
-		{
-			lock (s_Lock)
-			{
-				s_Random = new System.Random(seed);
-			}
-		}
-
 		public static float value
 		{
 			get
@@ -29,19 +21,6 @@ namespace UnityEngine
 		public static float Range(float min, float max)
 		{
 			return min + (max - min) * value;
-		}
-
-		// max excluded (min when max <= min).
-		public static int Range(int min, int max)
-		{
-			if (max <= min)
-			{
-				return min;
-			}
-			lock (s_Lock)
-			{
-				return s_Random.Next(min, max);
-			}
 		}
 	}
 }

@@ -5,20 +5,10 @@ namespace UnityEngine
 	{
 		private Material[] m_Materials = new Material[0];
 
-		public bool enabled { get; set; } = true;
-
-		public bool isVisible { get { return false; } }
-
 		public Material sharedMaterial
 		{
 			get { return m_Materials.Length > 0 ? m_Materials[0] : null; }
 			set { Replace(0, value); }
-		}
-
-		public Material[] sharedMaterials
-		{
-			get { return (Material[])m_Materials.Clone(); }
-			set { m_Materials = value == null ? new Material[0] : (Material[])value.Clone(); }
 		}
 
 		/// <summary>This renderer's own copy of its first material, made on first read (as Unity does).</summary>
@@ -26,20 +16,6 @@ namespace UnityEngine
 		{
 			get { return Instance(0); }
 			set { sharedMaterial = value; }
-		}
-
-		public Material[] materials
-		{
-			get
-			{
-				Material[] result = new Material[m_Materials.Length];
-				for (int i = 0; i < result.Length; i++)
-				{
-					result[i] = Instance(i);
-				}
-				return result;
-			}
-			set { sharedMaterials = value; }
 		}
 
 		private Material Instance(int index)

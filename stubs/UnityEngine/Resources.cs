@@ -105,7 +105,7 @@ namespace UnityEngine
 
 		static Sprite MakeSprite(Texture2D texture)
 		{
-			Sprite sprite = Sprite.Create(texture, new Rect(0f, 0f, texture.width, texture.height), new Vector2(0.5f, 0.5f));
+			Sprite sprite = new Sprite();
 			sprite.name = texture.name;
 			return sprite;
 		}

@@ -35,10 +35,5 @@ namespace UnityEngine
 			get { return ScreenOrientation.LandscapeLeft; }
 			set { }
 		}
-
-		public static float dpi
-		{
-			get { return 160f; }
-		}
 	}
 }

@@ -30,10 +30,5 @@ namespace UnityEngine
 				return shader;
 			}
 		}
-
-		public static int PropertyToID(string name)
-		{
-			return name == null ? 0 : name.GetHashCode();
-		}
 	}
 }

@@ -1,4 +1,4 @@
-// Stand-in for Unity's UnityEngine.TextAsset (engine stand-in; text or bytes of an asset file).
+// Stand-in for Unity's UnityEngine.TextAsset (engine stand-in; the text of an asset file).
 using System.Text;
 
 namespace UnityEngine
@@ -7,20 +7,9 @@ namespace UnityEngine
 	{
 		private readonly byte[] m_Bytes;
 
-		public TextAsset()
-			: this("")
-		{
-		}
-
 		public TextAsset(string text)
 		{
 			m_Bytes = Encoding.UTF8.GetBytes(text ?? "");
-		}
-
-		// For asset loaders holding raw file bytes.
-		internal TextAsset(byte[] bytes)
-		{
-			m_Bytes = bytes ?? new byte[0];
 		}
 
 		public string text
@@ -30,11 +19,6 @@ namespace UnityEngine
 				string s = Encoding.UTF8.GetString(m_Bytes);
 				return s.Length > 0 && s[0] == '\uFEFF' ? s.Substring(1) : s;
 			}
-		}
-
-		public byte[] bytes
-		{
-			get { return (byte[])m_Bytes.Clone(); }
 		}
 
 		public override string ToString()

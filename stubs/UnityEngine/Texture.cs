@@ -41,19 +41,12 @@ namespace UnityEngine
 		{
 			filterMode = FilterMode.Bilinear;
 			wrapMode = TextureWrapMode.Repeat;
-			anisoLevel = 1;
 		}
 
 		public virtual int width { get { return 0; } set { throw new NotSupportedException("Texture.width can't be set."); } }
 		public virtual int height { get { return 0; } set { throw new NotSupportedException("Texture.height can't be set."); } }
 		public FilterMode filterMode { get; set; }
 		public TextureWrapMode wrapMode { get; set; }
-		public int anisoLevel { get; set; }
-
-		public Vector2 texelSize
-		{
-			get { return new Vector2(width > 0 ? 1f / width : 0f, height > 0 ? 1f / height : 0f); }
-		}
 
 		public IntPtr GetNativeTexturePtr()
 		{

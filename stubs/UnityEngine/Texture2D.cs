@@ -21,13 +21,11 @@ namespace UnityEngine
 
 		public Texture2D(int width, int height, TextureFormat format, bool mipmap)
 		{
-			this.format = format;
 			Allocate(width, height);
 		}
 
 		public override int width { get { return m_Width; } set { throw new NotSupportedException("Texture.width can't be set."); } }
 		public override int height { get { return m_Height; } set { throw new NotSupportedException("Texture.height can't be set."); } }
-		public TextureFormat format { get; private set; }
 
 		/// <summary>A 4x4 opaque white texture, shared.</summary>
 		public static Texture2D whiteTexture
@@ -73,19 +71,6 @@ namespace UnityEngine
 			m_Pixels = new Color32[m_Width * m_Height];
 		}
 
-		public bool Resize(int width, int height)
-		{
-			Allocate(width, height);
-			return true;
-		}
-
-		public bool Resize(int width, int height, TextureFormat format, bool hasMipMap)
-		{
-			this.format = format;
-			Allocate(width, height);
-			return true;
-		}
-
 		/// <summary>Replaces the contents with a decoded PNG or JPEG and takes its size; false if the data is no image.</summary>
 		public bool LoadImage(byte[] data)
 		{
@@ -111,8 +96,6 @@ namespace UnityEngine
 			{
 				return false;
 			}
-			bool alpha = image.SourceComp == ColorComponents.RedGreenBlueAlpha || image.SourceComp == ColorComponents.GreyAlpha;
-			format = alpha ? TextureFormat.RGBA32 : TextureFormat.RGB24;
 			Allocate(image.Width, image.Height);
 			byte[] src = image.Data;
 			for (int y = 0; y < m_Height; y++)
@@ -137,20 +120,6 @@ namespace UnityEngine
 			return m_Pixels[Wrap(y, m_Height) * m_Width + Wrap(x, m_Width)];
 		}
 
-		public Color GetPixelBilinear(float u, float v)
-		{
-			if (m_Width == 0 || m_Height == 0)
-			{
-				return new Color(0f, 0f, 0f, 0f);
-			}
-			float fx = u * m_Width - 0.5f, fy = v * m_Height - 0.5f;
-			int x0 = (int)Math.Floor(fx), y0 = (int)Math.Floor(fy);
-			float tx = fx - x0, ty = fy - y0;
-			Color bottom = Color.Lerp(GetPixel(x0, y0), GetPixel(x0 + 1, y0), tx);
-			Color top = Color.Lerp(GetPixel(x0, y0 + 1), GetPixel(x0 + 1, y0 + 1), tx);
-			return Color.Lerp(bottom, top, ty);
-		}
-
 		private int Wrap(int i, int size)
 		{
 			if (wrapMode == TextureWrapMode.Clamp)
@@ -159,64 +128,6 @@ namespace UnityEngine
 			}
 			int m = i % size;
 			return m < 0 ? m + size : m;
-		}
-
-		public void SetPixel(int x, int y, Color color)
-		{
-			if (x < 0 || y < 0 || x >= m_Width || y >= m_Height)
-			{
-				return;
-			}
-			m_Pixels[y * m_Width + x] = color;
-		}
-
-		public Color[] GetPixels()
-		{
-			Color[] colors = new Color[m_Pixels.Length];
-			for (int i = 0; i < colors.Length; i++)
-			{
-				colors[i] = m_Pixels[i];
-			}
-			return colors;
-		}
-
-		public void SetPixels(Color[] colors)
-		{
-			if (colors == null || colors.Length != m_Pixels.Length)
-			{
-				throw new ArgumentException("Array size must be at least width*height");
-			}
-			for (int i = 0; i < colors.Length; i++)
-			{
-				m_Pixels[i] = colors[i];
-			}
-		}
-
-		public Color32[] GetPixels32()
-		{
-			return (Color32[])m_Pixels.Clone();
-		}
-
-		public void SetPixels32(Color32[] colors)
-		{
-			if (colors == null || colors.Length != m_Pixels.Length)
-			{
-				throw new ArgumentException("Array size must be at least width*height");
-			}
-			Array.Copy(colors, m_Pixels, colors.Length);
-		}
-
-		// Uploading to the GPU: nothing to do without one.
-		public void Apply()
-		{
-		}
-
-		public void Apply(bool updateMipmaps)
-		{
-		}
-
-		public void Apply(bool updateMipmaps, bool makeNoLongerReadable)
-		{
 		}
 	}
 }

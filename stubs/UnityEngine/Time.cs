@@ -12,11 +12,6 @@ namespace UnityEngine
 			get { return (float)Engine.s_Time; }
 		}
 
-		public static float timeSinceLevelLoad
-		{
-			get { return (float)Engine.s_Time; }
-		}
-
 		public static float deltaTime
 		{
 			get { return Step; }
@@ -27,41 +22,15 @@ namespace UnityEngine
 			get { return Step; }
 		}
 
-		public static float unscaledDeltaTime
-		{
-			get { return Step; }
-		}
-
 		public static float fixedDeltaTime
 		{
 			get { return Step; }
 			set { }
 		}
 
-		public static float fixedTime
-		{
-			get { return (float)Engine.s_Time; }
-		}
-
-		public static float unscaledTime
-		{
-			get { return (float)Engine.s_Time; }
-		}
-
 		public static int frameCount
 		{
 			get { return Engine.s_FrameCount; }
-		}
-
-		public static float realtimeSinceStartup
-		{
-			get { return (float)Engine.s_RealTime.Elapsed.TotalSeconds; }
-		}
-
-		public static float timeScale
-		{
-			get { return 1f; }
-			set { }
 		}
 	}
 }

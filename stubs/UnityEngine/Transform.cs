@@ -61,39 +61,10 @@ namespace UnityEngine
 			}
 		}
 
-		public Vector3 forward
-		{
-			get { return rotation * new Vector3(0f, 0f, 1f); }
-			set { rotation = Quaternion.LookRotation(value); }
-		}
-
-		public Vector3 up
-		{
-			get { return rotation * new Vector3(0f, 1f, 0f); }
-		}
-
-		public Vector3 right
-		{
-			get { return rotation * new Vector3(1f, 0f, 0f); }
-		}
-
 		public Transform parent
 		{
 			get { return m_Parent; }
 			set { SetParent(value, true); }
-		}
-
-		public Transform root
-		{
-			get
-			{
-				Transform t = this;
-				while ((object)t.m_Parent != null)
-				{
-					t = t.m_Parent;
-				}
-				return t;
-			}
 		}
 
 		public int childCount
@@ -163,18 +134,6 @@ namespace UnityEngine
 			}
 		}
 
-		public bool IsChildOf(Transform parent)
-		{
-			for (Transform t = this; (object)t != null; t = t.m_Parent)
-			{
-				if (ReferenceEquals(t, parent))
-				{
-					return true;
-				}
-			}
-			return false;
-		}
-
 		// Direct children only.
 		public Transform FindChild(string name)
 		{
@@ -215,51 +174,6 @@ namespace UnityEngine
 		{
 			Vector3 p = (object)m_Parent == null ? position : m_Parent.InverseTransformPoint(position);
 			return Div(Quaternion.Inverse(m_LocalRotation) * (p - m_LocalPosition), m_LocalScale);
-		}
-
-		public Vector3 TransformDirection(Vector3 direction)
-		{
-			return rotation * direction;
-		}
-
-		public Vector3 InverseTransformDirection(Vector3 direction)
-		{
-			return Quaternion.Inverse(rotation) * direction;
-		}
-
-		public Vector3 TransformVector(Vector3 vector)
-		{
-			return TransformPoint(vector) - TransformPoint(new Vector3(0f, 0f, 0f));
-		}
-
-		public Vector3 InverseTransformVector(Vector3 vector)
-		{
-			return InverseTransformPoint(vector) - InverseTransformPoint(new Vector3(0f, 0f, 0f));
-		}
-
-		public void LookAt(Vector3 worldPosition)
-		{
-			LookAt(worldPosition, new Vector3(0f, 1f, 0f));
-		}
-
-		public void LookAt(Vector3 worldPosition, Vector3 worldUp)
-		{
-			Vector3 direction = worldPosition - position;
-			if (direction.sqrMagnitude > 0f)
-			{
-				rotation = Quaternion.LookRotation(direction, worldUp);
-			}
-		}
-
-		public void LookAt(Transform target)
-		{
-			LookAt(target.position);
-		}
-
-		// Moves in the transform's own axes (Unity's default Space.Self).
-		public void Translate(Vector3 translation)
-		{
-			position = position + TransformDirection(translation);
 		}
 
 		public IEnumerator GetEnumerator()

@@ -6,15 +6,7 @@ namespace UnityEngine
 	[Serializable]
 	public class UnityException : Exception
 	{
-		public UnityException()
-		{
-		}
-
 		public UnityException(string message) : base(message)
-		{
-		}
-
-		public UnityException(string message, Exception innerException) : base(message, innerException)
 		{
 		}
 	}

@@ -34,7 +34,6 @@ namespace UnityEngine
 		/// <summary>Starts a GET of url in the background; poll isDone.</summary>
 		public WWW(string url)
 		{
-			this.url = url;
 			Uri uri;
 			if (string.IsNullOrEmpty(url) || !Uri.TryCreate(url, UriKind.Absolute, out uri))
 			{
@@ -58,8 +57,6 @@ namespace UnityEngine
 			}
 			Task.Run(() => Fetch(uri));
 		}
-
-		public string url { get; private set; }
 
 		public bool isDone { get { return m_IsDone; } }
 
@@ -87,17 +84,6 @@ namespace UnityEngine
 				lock (m_Lock)
 				{
 					return m_Bytes;
-				}
-			}
-		}
-
-		public int bytesDownloaded
-		{
-			get
-			{
-				lock (m_Lock)
-				{
-					return m_Bytes.Length;
 				}
 			}
 		}
@@ -134,18 +120,6 @@ namespace UnityEngine
 				}
 				string s = encoding.GetString(bytes);
 				return s.Length > 0 && s[0] == '\uFEFF' ? s.Substring(1) : s;
-			}
-		}
-
-		/// <summary>A new texture from the downloaded image.</summary>
-		public Texture2D texture
-		{
-			get
-			{
-				byte[] data = bytes;
-				Texture2D t = new Texture2D(2, 2);
-				t.LoadImage(data);
-				return t;
 			}
 		}
 

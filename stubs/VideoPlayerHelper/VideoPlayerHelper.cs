@@ -37,9 +37,8 @@ public class VideoPlayerHelper
 	/// <summary>Seconds from the MP4 movie header, or -1 when unknown (then the video never ends).</summary>
 	public float Duration { get; private set; }
 
+	/// <summary>The volume last set (0 mutes).</summary>
 	public float Volume { get; private set; }
-
-	public int TextureId { get; private set; }
 
 	public VideoPlayerHelper()
 	{
@@ -97,7 +96,6 @@ public class VideoPlayerHelper
 
 	public bool SetVideoTextureID(int textureId)
 	{
-		TextureId = textureId;
 		return true;
 	}
 

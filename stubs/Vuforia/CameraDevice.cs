@@ -41,7 +41,6 @@ namespace Vuforia
 
 		public bool IsInitialized { get; private set; }
 		public bool IsStarted { get; private set; }
-		public CameraDirection Direction { get; private set; }
 		public bool FlashTorchOn { get; private set; }
 		public FocusMode CurrentFocusMode { get; private set; }
 
@@ -49,7 +48,6 @@ namespace Vuforia
 		{
 			IsInitialized = true;
 			IsStarted = true;
-			Direction = CameraDirection.CAMERA_DEFAULT;
 			CurrentFocusMode = FocusMode.FOCUS_MODE_NORMAL;
 		}
 
@@ -61,7 +59,6 @@ namespace Vuforia
 			}
 
 			IsInitialized = true;
-			Direction = direction;
 			return true;
 		}
 

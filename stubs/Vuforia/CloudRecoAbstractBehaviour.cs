@@ -66,11 +66,6 @@ namespace Vuforia
 			}
 		}
 
-		public bool UnregisterEventHandler(ICloudRecoEventHandler handler)
-		{
-			return handlers.Remove(handler);
-		}
-
 		// Protected so the engine's reflection finds it from the concrete subclass.
 		protected virtual void Start()
 		{

@@ -9,8 +9,6 @@ namespace Vuforia
 	/// </summary>
 	public interface Trackable
 	{
-		string Name { get; }
-		int ID { get; }
 	}
 
 	public interface ITrackableEventHandler
@@ -36,24 +34,11 @@ namespace Vuforia
 
 		private sealed class Handle : Trackable
 		{
-			private static int nextId;
 			public readonly TrackableBehaviour Behaviour;
-			private readonly int id;
 
 			public Handle(TrackableBehaviour behaviour)
 			{
 				Behaviour = behaviour;
-				id = System.Threading.Interlocked.Increment(ref nextId);
-			}
-
-			public string Name
-			{
-				get { return Behaviour != null ? Behaviour.TrackableName : string.Empty; }
-			}
-
-			public int ID
-			{
-				get { return id; }
 			}
 		}
 
@@ -130,25 +115,16 @@ namespace Vuforia
 		}
 	}
 
-	/// <summary>An image target with a physical size (x = width, y = height).</summary>
+	/// <summary>An image target; nothing reads its physical size back, so none is kept.</summary>
 	public abstract class ImageTargetAbstractBehaviour : TrackableBehaviour
 	{
-		private Vector2 size = Vector2.zero;
-
-		public Vector2 Size
-		{
-			get { return size; }
-		}
-
 		public bool SetWidth(float width)
 		{
-			size = new Vector2(width, size.y);
 			return true;
 		}
 
 		public bool SetHeight(float height)
 		{
-			size = new Vector2(size.x, height);
 			return true;
 		}
 	}

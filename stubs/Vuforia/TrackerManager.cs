@@ -42,17 +42,9 @@ namespace Vuforia
 
 	public abstract class Tracker
 	{
-		public bool IsActive { get; private set; }
-
 		public bool Start()
 		{
-			IsActive = true;
 			return true;
-		}
-
-		public void Stop()
-		{
-			IsActive = false;
 		}
 	}
 
@@ -121,18 +113,16 @@ namespace Vuforia
 			UPDATE_ERROR_REQUEST_TIMEOUT = -8
 		}
 
-		/// <summary>One cloud match. TargetName is the UniqueTargetId when not given.</summary>
+		/// <summary>One cloud match.</summary>
 		public struct TargetSearchResult
 		{
-			public string TargetName;
 			public string UniqueTargetId;
 			public string MetaData;
 
-			public TargetSearchResult(string uniqueTargetId, string metaData, string targetName = null)
+			public TargetSearchResult(string uniqueTargetId, string metaData)
 			{
 				UniqueTargetId = uniqueTargetId;
 				MetaData = metaData;
-				TargetName = targetName ?? uniqueTargetId;
 			}
 		}
 

@@ -45,11 +45,6 @@ namespace Vuforia
 			}
 		}
 
-		public void UnregisterVuforiaInitErrorCallback(Action<VuforiaUnity.InitError> callback)
-		{
-			initErrorCallbacks.Remove(callback);
-		}
-
 		internal void ReportInitError(VuforiaUnity.InitError error)
 		{
 			foreach (Action<VuforiaUnity.InitError> callback in initErrorCallbacks.ToArray())

@@ -18,8 +18,6 @@ namespace UnityEngine.Events
 				call(listener);
 			}
 		}
-
-		public abstract void RemoveAllListeners();
 	}
 
 	public class UnityEvent : UnityEventBase
@@ -29,16 +27,6 @@ namespace UnityEngine.Events
 		public void AddListener(UnityAction call)
 		{
 			m_Listeners.Add(call);
-		}
-
-		public void RemoveListener(UnityAction call)
-		{
-			m_Listeners.Remove(call);
-		}
-
-		public override void RemoveAllListeners()
-		{
-			m_Listeners.Clear();
 		}
 
 		public void Invoke()
@@ -54,16 +42,6 @@ namespace UnityEngine.Events
 		public void AddListener(UnityAction<T0> call)
 		{
 			m_Listeners.Add(call);
-		}
-
-		public void RemoveListener(UnityAction<T0> call)
-		{
-			m_Listeners.Remove(call);
-		}
-
-		public override void RemoveAllListeners()
-		{
-			m_Listeners.Clear();
 		}
 
 		public void Invoke(T0 arg0)

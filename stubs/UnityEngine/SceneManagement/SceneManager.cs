@@ -17,10 +17,5 @@ namespace UnityEngine.SceneManagement
 			Engine.RequestSceneLoad(sceneBuildIndex, operation);
 			return operation;
 		}
-
-		public static void LoadScene(int sceneBuildIndex)
-		{
-			LoadSceneAsync(sceneBuildIndex);
-		}
 	}
 }

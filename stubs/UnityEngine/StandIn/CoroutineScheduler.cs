@@ -23,30 +23,10 @@ namespace UnityEngine.StandIn
 			}
 			Coroutine coroutine = new Coroutine();
 			coroutine.m_Owner = owner;
-			coroutine.m_Routine = routine;
 			coroutine.m_Stack.Push(routine);
 			s_Running.Add(coroutine);
 			Step(coroutine);
 			return coroutine;
-		}
-
-		internal static void Stop(Coroutine coroutine)
-		{
-			if (coroutine != null)
-			{
-				coroutine.m_Done = true;
-			}
-		}
-
-		internal static void Stop(MonoBehaviour owner, IEnumerator routine)
-		{
-			foreach (Coroutine coroutine in s_Running)
-			{
-				if (ReferenceEquals(coroutine.m_Owner, owner) && ReferenceEquals(coroutine.m_Routine, routine))
-				{
-					coroutine.m_Done = true;
-				}
-			}
 		}
 
 		internal static void StopAll(MonoBehaviour owner)

@@ -11,10 +11,10 @@ namespace UnityEngine.StandIn
 			Input.AddTouch(new Vector2(x, y), Time.frameCount + 1);
 		}
 
-		/// <summary>A location fix (degrees, metres) stamped with the current game time; Input.location.lastData gives it while the service runs.</summary>
+		/// <summary>A location fix (degrees; the altitude is not kept, nothing reads it); Input.location.lastData gives it while the service runs.</summary>
 		public static void SetLocation(float lat, float lon, float alt)
 		{
-			Input.location.SetFix(lat, lon, alt, Time.time);
+			Input.location.SetFix(lat, lon);
 		}
 
 		/// <summary>A compass reading: the device lies face up with its top pointing that many degrees east of north.</summary>
@@ -23,8 +23,6 @@ namespace UnityEngine.StandIn
 			float heading = ((degrees % 360f) + 360f) % 360f;
 			Compass compass = Input.compass;
 			compass.trueHeading = heading;
-			compass.magneticHeading = heading;
-			compass.headingAccuracy = 5f;
 			// North in device axes (x right, y top): (-sin h, cos h), about 40 microteslas.
 			float r = heading * Mathf.Deg2Rad;
 			compass.rawVector = new Vector3(-(float)Math.Sin(r) * 40f, (float)Math.Cos(r) * 40f, 0f);

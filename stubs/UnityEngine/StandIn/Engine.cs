@@ -66,7 +66,7 @@ namespace UnityEngine.StandIn
 			return s_Scenes.ContainsKey(index);
 		}
 
-		// Destroys every live object not marked DontDestroyOnLoad, then runs the scene's builder.
+		// Destroys every live object, then runs the scene's builder.
 		public static void LoadScene(int index)
 		{
 			Action build;
@@ -74,7 +74,7 @@ namespace UnityEngine.StandIn
 			{
 				throw new ArgumentException("No scene is registered with index " + index + ".");
 			}
-			Lifecycle.DestroyAll(true);
+			Lifecycle.DestroyAll();
 			build();
 		}
 
@@ -120,7 +120,7 @@ namespace UnityEngine.StandIn
 		public static void Reset()
 		{
 			Generation++;
-			Lifecycle.DestroyAll(false);
+			Lifecycle.DestroyAll();
 			Lifecycle.s_GameObjects.Clear();
 			Lifecycle.s_Behaviours.Clear();
 			Lifecycle.ClearPending();

@@ -292,15 +292,15 @@ namespace UnityEngine.StandIn
 			}
 		}
 
-		// Destroys every live root (keeping those marked DontDestroyOnLoad when asked).
-		internal static void DestroyAll(bool keepDontDestroyOnLoad)
+		// Destroys every live root.
+		internal static void DestroyAll()
 		{
 			for (int pass = 0; pass < 100; pass++)
 			{
 				List<GameObject> roots = new List<GameObject>();
 				foreach (GameObject go in s_GameObjects)
 				{
-					if ((object)go.transform.m_Parent == null && !(keepDontDestroyOnLoad && go.m_DontDestroyOnLoad))
+					if ((object)go.transform.m_Parent == null)
 					{
 						roots.Add(go);
 					}

@@ -12,24 +12,7 @@ namespace UnityEngine.UI
 			{
 			}
 
-			public OptionData(string text)
-			{
-				this.text = text;
-			}
-
-			public OptionData(Sprite image)
-			{
-				this.image = image;
-			}
-
-			public OptionData(string text, Sprite image)
-			{
-				this.text = text;
-				this.image = image;
-			}
-
 			public string text { get; set; }
-			public Sprite image { get; set; }
 		}
 
 		public class DropdownEvent : UnityEvent<int>
@@ -72,28 +55,6 @@ namespace UnityEngine.UI
 		{
 			get { return m_OnValueChanged; }
 			set { m_OnValueChanged = value; }
-		}
-
-		public void AddOptions(List<string> options)
-		{
-			foreach (string text in options)
-			{
-				m_Options.Add(new OptionData(text));
-			}
-			RefreshShownValue();
-		}
-
-		public void AddOptions(List<OptionData> options)
-		{
-			m_Options.AddRange(options);
-			RefreshShownValue();
-		}
-
-		public void ClearOptions()
-		{
-			m_Options.Clear();
-			m_Value = 0;
-			RefreshShownValue();
 		}
 
 		/// <summary>Shows the selected option's text in captionText, when there is one.</summary>

@@ -3,13 +3,6 @@ namespace UnityEngine.UI
 {
 	public class Graphic : Behaviour
 	{
-		private Color m_Color = new Color(1f, 1f, 1f, 1f);
-
-		public virtual Color color
-		{
-			get { return m_Color; }
-			set { m_Color = value; }
-		}
 	}
 
 	public class Text : Graphic
@@ -42,6 +35,5 @@ namespace UnityEngine.UI
 	public class RawImage : Graphic
 	{
 		public Texture texture { get; set; }
-		public Rect uvRect { get; set; } = new Rect(0f, 0f, 1f, 1f);
 	}
 }
