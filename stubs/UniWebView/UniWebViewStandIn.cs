@@ -35,14 +35,14 @@ public static class UniWebViewStandIn
 	}
 
 	/// <summary>
-	/// The page in the topmost shown view (else the newest live view) navigates to url: a URL
+	/// The page in the topmost shown view (else the first live view, the app's main one) navigates to url: a URL
 	/// whose scheme the view added with AddUrlScheme raises OnReceivedMessage at once; any other is
 	/// loaded. Returns the view, or null when there is none.
 	/// </summary>
 	public static UniWebView Navigate(string url)
 	{
 		List<UniWebView> live = Live;
-		UniWebView view = Topmost ?? (live.Count > 0 ? live[live.Count - 1] : null);
+		UniWebView view = Topmost ?? (live.Count > 0 ? live[0] : null);
 		if (view == null || url == null)
 		{
 			return null;

@@ -77,8 +77,10 @@ namespace Albetia.Tests
 			File.WriteAllBytes(Write("pic.png", string.Empty), Convert.FromBase64String(Png));
 			Write("api/File/31", "{\"ID\":31,\"Filename\":\"pic.png\"}");
 			Write("api/ARContent/22", "{\"ID\":22,\"Type\":\"Object2D\",\"Image\":31,\"Event\":{\"URL\":\"https://example.org/t9-picture\"}}");
+			Write("api/ARContent/23", "{\"ID\":23,\"Type\":\"YouTubeVideo\",\"Title\":\"Clip\",\"YouTubeURL\":\"https://www.youtube.com/watch?v=t9clip\"}");
 			SceneObject(11, 0, null, 0, 22);
-			StartArScene(11);
+			SceneObject(12, 2, null, 0, 23);
+			StartArScene(11, 12);
 
 			TapOn(11);
 
@@ -87,6 +89,10 @@ namespace Albetia.Tests
 			Assert.Equal("https://example.org/t9-picture", external.Url);
 			Assert.True(external.ToolBarShown);
 			Assert.False(MainView().IsShown);
+
+			// on a YouTube plane (its thumbnail can't be fetched here) a tap opens the video's page
+			TapOn(12);
+			Assert.Equal("https://www.youtube.com/watch?v=t9clip", View("External_Web").Url);
 		}
 
 		[Fact]
