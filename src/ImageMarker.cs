@@ -58,23 +58,6 @@ namespace Albetia
 			return triggerHeader;
 		}
 
-		/// <summary>
-		/// Scales each axis by the long/short ratio over its own aspect. For 200x100 the ratio is
-		/// 2, giving width 0.5*2 = 1 and height 2*2 = 4.
-		/// </summary>
-		private static Vector2 GetNormalizedMarkerSize(int width, int height){
-			float longestAxis = Mathf.Max(height, width);
-            float shortestAxis = Mathf.Min(height, width);
-			var targetRatio = longestAxis / shortestAxis;
-			
-			var width_inverse_ratio = (float)height / (float)width;
-			var height_inverse_ratio = (float)width / (float)height;
-            
-			var width_padded = width_inverse_ratio * targetRatio;
-            var height_padded = height_inverse_ratio * targetRatio;
-			return new Vector2(width_padded, height_padded);
-		}
-
 		private void OnFetchComplete(string url, AlbetiaWWWData data)
 		{
 			if (data.IsValid) {
