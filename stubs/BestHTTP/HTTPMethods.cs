@@ -3,11 +3,7 @@ namespace BestHTTP
 {
 	public enum HTTPMethods
 	{
-		Get,
-		Head,
-		Post,
-		Put,
-		Delete
+		Get
 	}
 
 	public enum HTTPRequestStates
@@ -17,7 +13,6 @@ namespace BestHTTP
 		Processing,
 		Finished,
 		Error,
-		Aborted,
 		ConnectionTimedOut,
 		TimedOut
 	}

@@ -48,7 +48,6 @@ namespace BestHTTP
 		public HTTPRequest(Uri uri, HTTPMethods methodType, OnRequestFinishedDelegate callback)
 		{
 			Uri = uri;
-			MethodType = methodType;
 			this.callback = callback;
 			Timeout = TimeSpan.FromSeconds(60);
 			ConnectTimeout = TimeSpan.FromSeconds(20);
@@ -56,8 +55,6 @@ namespace BestHTTP
 		}
 
 		public Uri Uri { get; private set; }
-
-		public HTTPMethods MethodType { get; set; }
 
 		public HTTPRequestStates State
 		{
@@ -71,8 +68,6 @@ namespace BestHTTP
 		public TimeSpan ConnectTimeout { get; set; }
 
 		public OnDownloadProgressDelegate OnProgress { get; set; }
-
-		public bool DisableCache { get; set; }
 
 		public HTTPRequest Send()
 		{
@@ -119,13 +114,8 @@ namespace BestHTTP
 				await Task.Run(() => Connect(Uri, ConnectTimeout, token)).ConfigureAwait(false);
 				connecting = false;
 
-				using (HttpRequestMessage message = new HttpRequestMessage(ToHttpMethod(MethodType), Uri))
+				using (HttpRequestMessage message = new HttpRequestMessage(HttpMethod.Get, Uri))
 				{
-					if (DisableCache)
-					{
-						message.Headers.CacheControl = new CacheControlHeaderValue { NoCache = true };
-					}
-
 					using (HttpResponseMessage answer = await client.SendAsync(message, HttpCompletionOption.ResponseHeadersRead, token).ConfigureAwait(false))
 					using (token.Register(answer.Dispose))
 					{
@@ -251,23 +241,6 @@ namespace BestHTTP
 
 			IPAddress address;
 			return IPAddress.TryParse(host, out address) && IPAddress.IsLoopback(address);
-		}
-
-		private static HttpMethod ToHttpMethod(HTTPMethods method)
-		{
-			switch (method)
-			{
-				case HTTPMethods.Head:
-					return HttpMethod.Head;
-				case HTTPMethods.Post:
-					return HttpMethod.Post;
-				case HTTPMethods.Put:
-					return HttpMethod.Put;
-				case HTTPMethods.Delete:
-					return HttpMethod.Delete;
-				default:
-					return HttpMethod.Get;
-			}
 		}
 
 		private static void AddHeaders(Dictionary<string, List<string>> target, HttpHeaders source)

@@ -11,7 +11,6 @@ namespace UnityEngine
 
 		public AudioClip clip { get; set; }
 		public bool loop { get; set; }
-		public float pitch { get; set; } = 1f;
 
 		public bool isPlaying
 		{
@@ -89,7 +88,7 @@ namespace UnityEngine
 		private float Position(float now)
 		{
 			float length = clip != null ? clip.length : 0f;
-			float p = m_Offset + (now - m_StartTime) * pitch;
+			float p = m_Offset + (now - m_StartTime);
 			if (loop && length > 0f)
 			{
 				p = Mathf.Repeat(p, length);
@@ -105,7 +104,7 @@ namespace UnityEngine
 				return;
 			}
 			float length = clip != null ? clip.length : 0f;
-			if (m_Offset + (Time.time - m_StartTime) * pitch >= length)
+			if (m_Offset + (Time.time - m_StartTime) >= length)
 			{
 				Stop();
 			}

@@ -7,10 +7,6 @@ namespace UnityEngine
 	public enum TouchPhase
 	{
 		Began = 0,
-		Moved = 1,
-		Stationary = 2,
-		Ended = 3,
-		Canceled = 4,
 	}
 
 	public struct Touch
@@ -50,7 +46,6 @@ namespace UnityEngine
 	public enum LocationServiceStatus
 	{
 		Stopped = 0,
-		Initializing = 1,
 		Running = 2,
 		Failed = 3,
 	}

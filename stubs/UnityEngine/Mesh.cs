@@ -8,7 +8,6 @@ namespace UnityEngine
 		Triangles = 0,
 		Quads = 2,
 		Lines = 3,
-		LineStrip = 4,
 		Points = 5,
 	}
 

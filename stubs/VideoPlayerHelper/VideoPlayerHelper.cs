@@ -19,8 +19,6 @@ public class VideoPlayerHelper
 
 	public enum MediaType
 	{
-		ON_TEXTURE,
-		FULLSCREEN,
 		ON_TEXTURE_FULLSCREEN
 	}
 
@@ -37,13 +35,9 @@ public class VideoPlayerHelper
 	/// <summary>Seconds from the MP4 movie header, or -1 when unknown (then the video never ends).</summary>
 	public float Duration { get; private set; }
 
-	/// <summary>The volume last set (0 mutes).</summary>
-	public float Volume { get; private set; }
-
 	public VideoPlayerHelper()
 	{
 		Duration = -1f;
-		Volume = 1f;
 	}
 
 	public bool Init()
@@ -172,7 +166,6 @@ public class VideoPlayerHelper
 
 	public bool SetVolume(float volume)
 	{
-		Volume = volume;
 		return true;
 	}
 

@@ -12,17 +12,12 @@ namespace Vuforia
 		public enum CameraDirection
 		{
 			CAMERA_DEFAULT = 0,
-			CAMERA_BACK = 1,
-			CAMERA_FRONT = 2
 		}
 
 		public enum FocusMode
 		{
 			FOCUS_MODE_NORMAL = 0,
-			FOCUS_MODE_TRIGGERAUTO = 1,
 			FOCUS_MODE_CONTINUOUSAUTO = 2,
-			FOCUS_MODE_INFINITY = 3,
-			FOCUS_MODE_MACRO = 4
 		}
 
 		private static CameraDevice instance;

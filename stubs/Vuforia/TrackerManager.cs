@@ -92,8 +92,6 @@ namespace Vuforia
 	{
 		public enum InitState
 		{
-			INIT_DEFAULT = 0,
-			INIT_RUNNING = 1,
 			INIT_SUCCESS = 2,
 			INIT_ERROR_NO_NETWORK_CONNECTION = -1,
 			INIT_ERROR_SERVICE_NOT_AVAILABLE = -2
@@ -101,8 +99,6 @@ namespace Vuforia
 
 		public enum UpdateState
 		{
-			UPDATE_IDLE = 0,
-			UPDATE_RUNNING = 1,
 			UPDATE_ERROR_AUTHORIZATION_FAILED = -1,
 			UPDATE_ERROR_PROJECT_SUSPENDED = -2,
 			UPDATE_ERROR_NO_NETWORK_CONNECTION = -3,

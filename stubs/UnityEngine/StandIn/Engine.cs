@@ -138,8 +138,6 @@ namespace UnityEngine.StandIn
 			PlayerPrefs.ClearCache();
 			LastOpenedURL = null;
 			GUI.s_Buttons.Clear();
-			Screen.s_Width = Screen.DefaultWidth;
-			Screen.s_Height = Screen.DefaultHeight;
 			Application.s_TargetFrameRate = -1;
 			ResetInput();
 		}
@@ -148,12 +146,6 @@ namespace UnityEngine.StandIn
 		public static void SetApplicationPaused(bool paused)
 		{
 			Lifecycle.SendApplicationPause(paused);
-		}
-
-		public static void SetScreen(int width, int height)
-		{
-			Screen.s_Width = width;
-			Screen.s_Height = height;
 		}
 
 		static void Frame()
