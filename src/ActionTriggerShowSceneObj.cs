@@ -3,7 +3,7 @@ using UnityEngine;
 
 namespace Albetia {
 	/// <summary>
-	/// Shows an object by growing its scale from zero back to the recorded original.
+	/// Shows an object by switching it on and growing its scale from zero back to the recorded original.
 	/// </summary>
 	[Serializable]
 	public class ActionTriggerShowSceneObj : ActionBaseTrigger {
@@ -37,6 +37,7 @@ namespace Albetia {
 
 				// Starts from zero scale each time, so showing an already visible object makes it
 				// pop in again.
+				sceneObject.SetActive(true);
 				animator.ScaleUp();
 			}
 		}

@@ -33,11 +33,12 @@ namespace Albetia {
 					animator.Setup();
 				}
 
-				// An inactive object gets a full scale-up from zero; an active one reverses
-				// direction from its current scale without a jump.
-				if (!sceneObject.activeInHierarchy)
+				// An inactive object is switched on and gets a full scale-up from zero; an active
+				// one reverses direction from its current scale without a jump.
+				if (!sceneObject.activeInHierarchy) {
+					sceneObject.SetActive(true);
 					animator.ScaleUp();
-				else
+				} else
 					animator.ToggleScale();
 			}
 		}

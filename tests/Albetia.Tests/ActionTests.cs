@@ -45,30 +45,32 @@ namespace Albetia.Tests
 		}
 
 		[Fact]
-		public void TapsWithHideShowAndToggleActionsScaleTheTargetSceneObject()
+		public void TapsWithShowHideAndToggleActionsShowAndScaleTheHiddenTargetSceneObject()
 		{
 			SceneObject(11, -2, "{\"Event\":\"onTap\",\"Type\":\"hideSceneObject\",\"SceneObject\":14}");
 			SceneObject(12, 0, "{\"Event\":\"onTap\",\"Type\":\"showSceneObject\",\"SceneObject\":14}");
 			SceneObject(13, 2, "{\"Event\":\"onTap\",\"Type\":\"toggleSceneObject\",\"SceneObject\":14}");
-			SceneObject(14, 0, null, 3);
+			SceneObject(14, 0, null, 3, hidden: true);
 			StartArScene(11, 12, 13, 14);
 			Transform target = Find(14).transform;
+			Assert.False(target.gameObject.activeSelf, "the CMS marks it hidden");
+
+			TapOn(12);
+			Engine.RunSeconds(2);
+			Assert.True(target.gameObject.activeSelf, "show switches it on");
+			Assert.True(target.localScale.x > 0.99f, "show grows it to its recorded scale");
 
 			TapOn(11);
 			Engine.RunSeconds(2);
 			Assert.True(target.localScale.x < 0.01f, "hide shrinks the target");
 
-			TapOn(12);
+			TapOn(13);
 			Engine.RunSeconds(2);
-			Assert.True(target.localScale.x > 0.99f, "show grows it back");
+			Assert.True(target.localScale.x > 0.99f, "toggle grows a shrunk target");
 
 			TapOn(13);
 			Engine.RunSeconds(2);
 			Assert.True(target.localScale.x < 0.01f, "toggle shrinks a shown target");
-
-			TapOn(13);
-			Engine.RunSeconds(2);
-			Assert.True(target.localScale.x > 0.99f, "toggle grows a shrunk target");
 		}
 
 		[Fact]
@@ -183,11 +185,11 @@ namespace Albetia.Tests
 		}
 
 		// The CMS stand-in: a scene object holding the picture (ARContent 21, a plain Object2D unless
-		// another is given) at x along the marker, with the given action.
-		private void SceneObject(int id, float x, string action, float z = 0, int arContent = 21)
+		// another is given) at x along the marker, with the given action; shown unless marked hidden.
+		private void SceneObject(int id, float x, string action, float z = 0, int arContent = 21, bool hidden = false)
 		{
 			Write("api/ARContent/21", "{\"ID\":21,\"Type\":\"Object2D\"}");
-			Write("api/SceneObject/" + id, "{\"ID\":" + id + ",\"Saved\":\"1\",\"Display\":\"visible\",\"ARContent\":" + arContent +
+			Write("api/SceneObject/" + id, "{\"ID\":" + id + ",\"Saved\":\"1\",\"Display\":\"" + (hidden ? "hidden" : "visible") + "\",\"ARContent\":" + arContent +
 				(action != null ? ",\"Action\":" + action : string.Empty) +
 				",\"TransformNode\":{\"TransformData\":[\"" + F(x) + "\",\"0\",\"" + F(z) + "\",\"0\",\"0\",\"0\",\"1\",\"1\",\"1\",\"1\"]}}");
 		}
