@@ -5,6 +5,7 @@ using System.IO;
 using Albetia;
 using UnityEngine;
 using UnityEngine.Events;
+using UnityEngine.SceneManagement;
 using UnityEngine.StandIn;
 using UnityEngine.UI;
 using Vuforia;
@@ -44,7 +45,7 @@ public static class Scenes
 		Button launch = AddButton(canvas, "launch", "Launch");
 		Toggle noTemplate = Child(canvas, "noTemplate").AddComponent<Toggle>();
 		AddText(noTemplate.gameObject, "Label", "Start without the template");
-		AddNotificationPanel(canvas);
+		AddNotificationPanel(canvas, 0);
 
 		GameObject loadingCanvas = Root("loadingCanvas");
 		loadingCanvas.AddComponent<Canvas>();
@@ -198,7 +199,7 @@ public static class Scenes
 		version.AddComponent<Text>();
 		version.AddComponent<VersionReporter>();
 
-		AddNotificationPanel(canvas);
+		AddNotificationPanel(canvas, 1);
 
 		GameObject modes = Child(canvas, "Modes");
 		AddButton(modes, "cloud", "Image recognition").onClick.AddListener(controller.EnableCloudRecognition);
@@ -212,8 +213,9 @@ public static class Scenes
 		Wake();
 	}
 
-	// The notification panel: the listener stays awake while its panel comes and goes.
-	private static void AddNotificationPanel(GameObject canvas)
+	// The notification panel: the listener stays awake while its panel comes and goes; Retry
+	// loads the scene it is in again, so the app starts over.
+	private static void AddNotificationPanel(GameObject canvas, int scene)
 	{
 		GameObject notifications = Child(canvas, "Notifications");
 		GameObject panel = Child(notifications, "Panel", false);
@@ -222,6 +224,7 @@ public static class Scenes
 		listener.messageType = AddText(panel, "Type", "");
 		listener.message = AddText(panel, "Message", "");
 		listener.retry = AddButton(panel, "Retry", "Retry");
+		listener.retry.onClick.AddListener(() => SceneManager.LoadSceneAsync(scene));
 	}
 
 	// A quiz answer: its text and the collider a tap finds it by.

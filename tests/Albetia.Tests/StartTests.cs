@@ -1,6 +1,8 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Net;
+using System.Net.Sockets;
 using Newtonsoft.Json.Linq;
 using UnityEngine;
 using UnityEngine.StandIn;
@@ -139,6 +141,29 @@ namespace Albetia.Tests
 			Assert.Equal("saved/", HomePage());
 		}
 
+		[Fact]
+		public void RetryLoadsScene1AgainAndWithTheServerNowUpThePageIsShown()
+		{
+			TcpListener probe = new TcpListener(IPAddress.Loopback, 0);
+			probe.Start();
+			int port = ((IPEndPoint)probe.LocalEndpoint).Port;
+			probe.Stop();
+			WriteAutobuild(1, "http://127.0.0.1:" + port);
+			LoadARScene("html");
+			AlbetiaGenericNotificationListener notification = UnityEngine.Object.FindObjectOfType<AlbetiaGenericNotificationListener>();
+			RunUntil(() => notification.retry.gameObject.activeInHierarchy);
+			Assert.Equal("Error - Html", notification.messageType.text);
+
+			Serve(SampleContent(), port);
+			notification.retry.onClick.Invoke();
+			RunUntil(() => UniWebViewStandIn.Live.Count > 0 && UniWebViewStandIn.Live[0].Url != null);
+			UniWebView page = UniWebViewStandIn.Navigate("albetia://x?action=OnUIContentFinishedLoading&params={}");
+
+			Assert.True(page.IsShown);
+			Assert.Equal(1, ScriptsToPage("unityDeviceInfo"));
+			Assert.False(UnityEngine.Object.FindObjectOfType<AlbetiaGenericNotificationListener>().parent.activeSelf);
+		}
+
 		// The hooks in the order they came: pre or restart first, loading percentages that never
 		// fall and end at 100, then post once.
 		private static void AssertLifecycle(List<string> log, string opening)
@@ -207,9 +232,9 @@ namespace Albetia.Tests
 		}
 
 		// Starts a CMS stand-in on the folder; its base URL without the trailing slash.
-		private string Serve(string contentRoot)
+		private string Serve(string contentRoot, int port = 0)
 		{
-			CmsServer.Server server = new CmsServer.Server(contentRoot);
+			CmsServer.Server server = new CmsServer.Server(contentRoot, port);
 			server.Start();
 			servers.Add(server);
 			return server.BaseUrl.TrimEnd('/');
