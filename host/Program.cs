@@ -152,6 +152,11 @@ public static class Program
 		{
 			Dump(root, 0);
 		}
+
+		foreach (string label in Engine.GUIButtons)
+		{
+			Console.WriteLine("GUI button: " + label);
+		}
 	}
 
 	private static void Dump(Transform t, int depth)

@@ -67,7 +67,7 @@ public static class Scenes
 	/// <summary>
 	/// Scene 1: CMSApplication, the HTTP manager, one adapter ("html", "scene" or "default"), the
 	/// AR camera, the augmentation controller and its cloud, geolocation and beacon managers, the
-	/// fixed cylinder target "default", the clickable-object manager, the loading indicator, the
+	/// fixed cylinder target "default", two sample geolocation points, the clickable-object manager, the loading indicator, the
 	/// quiz template and the user interface.
 	/// </summary>
 	public static void BuildARScene(string adapter, string pingUrl)
@@ -165,6 +165,10 @@ public static class Scenes
 		blank.name = "DefaultModelTexture";
 		Root("AlbetiaPreset").AddComponent<AlbetiaPreset>().defaultModelTexture = blank;
 
+		// The controller's geolocation points: 100 m north and about 760 m east of 47.0, 8.0.
+		AddGeolocationPoint(controller, "sample-point-north", 47.0009f, 8.0f, blank);
+		AddGeolocationPoint(controller, "sample-point-east", 47.0f, 8.01f, blank);
+
 		Root("FrameRateLimiter").AddComponent<FrameRateLimiter>().framerate = 60;
 
 		// Placed as the scene holds it; it sends through an outside mail server, so nothing here calls it.
@@ -225,6 +229,19 @@ public static class Scenes
 		listener.message = AddText(panel, "Message", "");
 		listener.retry = AddButton(panel, "Retry", "Retry");
 		listener.retry.onClick.AddListener(() => SceneManager.LoadSceneAsync(scene));
+	}
+
+	// A geolocation point as the inspector lists it, shown within 150 m. Its augmentation is a
+	// prefab, which a scene does not hold awake: a standing 10 m plane with the blank texture.
+	private static void AddGeolocationPoint(AlbetiaAugmentationController controller, string name, float latitude, float longitude, Texture2D texture)
+	{
+		GameObject prefab = AlbetiaHelper.GetPlane(true);
+		prefab.name = name;
+		prefab.SetActive(false);
+		prefab.transform.localScale = new Vector3(10, 10, 10);
+		prefab.GetComponent<MeshRenderer>().sharedMaterial = AlbetiaMaterialHelper.GetStandardShader(false, true, true);
+		prefab.GetComponent<MeshRenderer>().sharedMaterial.mainTexture = texture;
+		controller.Runtime.GeolocationTargets.Add(new GeolocationAugmentationReal { triggerName = name, latitude = latitude, longitude = longitude, radius = 150f, augmentation = prefab });
 	}
 
 	// A quiz answer: its text and the collider a tap finds it by.

@@ -1,5 +1,7 @@
-// Stand-in for the native video plugin's VideoPlayerHelper (a plain stand-in: a state machine over a real local file, position advancing with game time; no decoding).
+// Stand-in for the native video plugin's VideoPlayerHelper (a plain stand-in: a state machine over a real local file, position advancing with game time; no decoding;
+// each change of state prints a line: Video: <file> <state> <position>/<duration>).
 using System;
+using System.Globalization;
 using System.IO;
 using System.Text;
 using UnityEngine;
@@ -24,6 +26,7 @@ public class VideoPlayerHelper
 
 	private bool initialized;
 	private MediaState state = MediaState.NOT_READY;
+	private MediaState reported = MediaState.NOT_READY;
 	private bool loadPending;
 	private MediaState loadOutcome;
 	private float position;
@@ -62,6 +65,7 @@ public class VideoPlayerHelper
 		Duration = exists ? ReadMp4Duration(path) : -1f;
 		position = Math.Max(0f, seekPosition);
 		state = MediaState.NOT_READY;
+		Report();
 		loadOutcome = exists ? MediaState.READY : MediaState.ERROR;
 		loadPending = true;
 		return exists;
@@ -70,6 +74,7 @@ public class VideoPlayerHelper
 	public bool Unload()
 	{
 		state = MediaState.NOT_READY;
+		Report();
 		loadPending = false;
 		LoadedPath = null;
 		Duration = -1f;
@@ -116,6 +121,7 @@ public class VideoPlayerHelper
 
 		playStartTime = Time.time;
 		state = fullScreen ? MediaState.PLAYING_FULLSCREEN : MediaState.PLAYING;
+		Report();
 		return true;
 	}
 
@@ -128,6 +134,7 @@ public class VideoPlayerHelper
 
 		position = GetCurrentPosition();
 		state = MediaState.PAUSED;
+		Report();
 		return true;
 	}
 
@@ -140,6 +147,7 @@ public class VideoPlayerHelper
 
 		position = 0f;
 		state = MediaState.READY;
+		Report();
 		return true;
 	}
 
@@ -176,6 +184,7 @@ public class VideoPlayerHelper
 			// the first poll after Load: the load completes now and is seen from the next poll on
 			state = loadOutcome;
 			loadPending = false;
+			Report();
 			return MediaState.NOT_READY;
 		}
 
@@ -183,9 +192,19 @@ public class VideoPlayerHelper
 		{
 			position = Duration;
 			state = MediaState.REACHED_END;
+			Report();
 		}
 
 		return state;
+	}
+
+	private void Report()
+	{
+		if (state != reported)
+		{
+			reported = state;
+			Console.WriteLine(string.Format(CultureInfo.InvariantCulture, "Video: {0} {1} {2:0.0}/{3:0.0}", Path.GetFileName(LoadedPath), state, GetCurrentPosition(), Duration));
+		}
 	}
 
 	private bool IsPlaying()

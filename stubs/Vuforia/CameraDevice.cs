@@ -1,4 +1,6 @@
-// Stand-in for Vuforia's CameraDevice and VuforiaRenderer (a plain stand-in; the camera shows a plain dark-grey frame while started).
+// Stand-in for Vuforia's CameraDevice and VuforiaRenderer (a plain stand-in; the camera shows a plain dark-grey frame while started;
+// a change of the torch or the focus mode prints a line).
+using System;
 using UnityEngine;
 
 namespace Vuforia
@@ -84,20 +86,35 @@ namespace Vuforia
 		{
 			bool wasStarted = IsStarted;
 			IsStarted = false;
-			FlashTorchOn = false;
+			SetTorch(false);
 			return wasStarted;
 		}
 
 		public bool SetFlashTorchMode(bool on)
 		{
-			FlashTorchOn = on && IsStarted;
+			SetTorch(on && IsStarted);
 			return FlashTorchOn == on;
 		}
 
 		public bool SetFocusMode(FocusMode mode)
 		{
+			if (CurrentFocusMode != mode)
+			{
+				Console.WriteLine("Focus: " + mode);
+			}
+
 			CurrentFocusMode = mode;
 			return true;
+		}
+
+		private void SetTorch(bool on)
+		{
+			if (FlashTorchOn != on)
+			{
+				Console.WriteLine("Torch: " + (on ? "on" : "off"));
+			}
+
+			FlashTorchOn = on;
 		}
 
 		internal static void Reset()
