@@ -1,8 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
-using System.Net;
-using System.Net.Sockets;
 using BestHTTP;
 using Newtonsoft.Json.Bson;
 using Newtonsoft.Json.Linq;
@@ -323,11 +321,7 @@ namespace Albetia.Tests
 
 		private static string ClosedPortUrl()
 		{
-			TcpListener probe = new TcpListener(IPAddress.Loopback, 0);
-			probe.Start();
-			int port = ((IPEndPoint)probe.LocalEndpoint).Port;
-			probe.Stop();
-			return "http://127.0.0.1:" + port + "/";
+			return "http://127.0.0.1:" + FreePort() + "/";
 		}
 
 		private static byte[] ToBson(string json)

@@ -1,5 +1,7 @@
 using System;
 using System.IO;
+using System.Net;
+using System.Net.Sockets;
 using UnityEngine;
 using UnityEngine.StandIn;
 using Xunit;
@@ -36,6 +38,19 @@ namespace Albetia.Tests
 				Engine.RunFrames(1);
 				System.Threading.Thread.Sleep(1);
 			}
+		}
+
+		/// <summary>
+		/// A loopback port nothing listens on now: a request to it fails at once, and a server can
+		/// be started on it later.
+		/// </summary>
+		protected static int FreePort()
+		{
+			TcpListener probe = new TcpListener(IPAddress.Loopback, 0);
+			probe.Start();
+			int port = ((IPEndPoint)probe.LocalEndpoint).Port;
+			probe.Stop();
+			return port;
 		}
 
 		public virtual void Dispose()

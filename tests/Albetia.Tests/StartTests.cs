@@ -1,8 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
-using System.Net;
-using System.Net.Sockets;
 using Newtonsoft.Json.Linq;
 using UnityEngine;
 using UnityEngine.StandIn;
@@ -144,10 +142,7 @@ namespace Albetia.Tests
 		[Fact]
 		public void RetryLoadsScene1AgainAndWithTheServerNowUpThePageIsShown()
 		{
-			TcpListener probe = new TcpListener(IPAddress.Loopback, 0);
-			probe.Start();
-			int port = ((IPEndPoint)probe.LocalEndpoint).Port;
-			probe.Stop();
+			int port = FreePort();
 			WriteAutobuild(1, "http://127.0.0.1:" + port);
 			LoadARScene("html");
 			AlbetiaGenericNotificationListener notification = UnityEngine.Object.FindObjectOfType<AlbetiaGenericNotificationListener>();

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Net;
-using System.Net.Sockets;
 using System.Text;
 using System.Threading;
 using UnityEngine;
@@ -619,12 +618,7 @@ namespace Albetia.Tests
 
 			public ApiVersionServer(string version, string record)
 			{
-				TcpListener probe = new TcpListener(IPAddress.Loopback, 0);
-				probe.Start();
-				int port = ((IPEndPoint)probe.LocalEndpoint).Port;
-				probe.Stop();
-
-				BaseUrl = "http://127.0.0.1:" + port;
+				BaseUrl = "http://127.0.0.1:" + FreePort();
 				listener.Prefixes.Add(BaseUrl + "/");
 				listener.Start();
 
