@@ -26,7 +26,6 @@ public class VideoPlayerHelper
 
 	private bool initialized;
 	private MediaState state = MediaState.NOT_READY;
-	private MediaState reported = MediaState.NOT_READY;
 	private bool loadPending;
 	private MediaState loadOutcome;
 	private float position;
@@ -64,8 +63,7 @@ public class VideoPlayerHelper
 		LoadedPath = path;
 		Duration = exists ? ReadMp4Duration(path) : -1f;
 		position = Math.Max(0f, seekPosition);
-		state = MediaState.NOT_READY;
-		Report();
+		State = MediaState.NOT_READY;
 		loadOutcome = exists ? MediaState.READY : MediaState.ERROR;
 		loadPending = true;
 		return exists;
@@ -73,8 +71,7 @@ public class VideoPlayerHelper
 
 	public bool Unload()
 	{
-		state = MediaState.NOT_READY;
-		Report();
+		State = MediaState.NOT_READY;
 		loadPending = false;
 		LoadedPath = null;
 		Duration = -1f;
@@ -120,8 +117,7 @@ public class VideoPlayerHelper
 		}
 
 		playStartTime = Time.time;
-		state = fullScreen ? MediaState.PLAYING_FULLSCREEN : MediaState.PLAYING;
-		Report();
+		State = fullScreen ? MediaState.PLAYING_FULLSCREEN : MediaState.PLAYING;
 		return true;
 	}
 
@@ -133,8 +129,7 @@ public class VideoPlayerHelper
 		}
 
 		position = GetCurrentPosition();
-		state = MediaState.PAUSED;
-		Report();
+		State = MediaState.PAUSED;
 		return true;
 	}
 
@@ -146,8 +141,7 @@ public class VideoPlayerHelper
 		}
 
 		position = 0f;
-		state = MediaState.READY;
-		Report();
+		State = MediaState.READY;
 		return true;
 	}
 
@@ -182,28 +176,32 @@ public class VideoPlayerHelper
 		if (loadPending)
 		{
 			// the first poll after Load: the load completes now and is seen from the next poll on
-			state = loadOutcome;
+			State = loadOutcome;
 			loadPending = false;
-			Report();
-			return MediaState.NOT_READY;
+				return MediaState.NOT_READY;
 		}
 
 		if (IsPlaying() && Duration >= 0f && position + (Time.time - playStartTime) >= Duration)
 		{
 			position = Duration;
-			state = MediaState.REACHED_END;
-			Report();
-		}
+			State = MediaState.REACHED_END;
+			}
 
 		return state;
 	}
 
-	private void Report()
+	// Every change of state goes through here and prints its line.
+	private MediaState State
 	{
-		if (state != reported)
+		set
 		{
-			reported = state;
-			Console.WriteLine(string.Format(CultureInfo.InvariantCulture, "Video: {0} {1} {2:0.0}/{3:0.0}", Path.GetFileName(LoadedPath), state, GetCurrentPosition(), Duration));
+			MediaState old = state;
+			state = value;
+
+			if (old != value)
+			{
+				Console.WriteLine(string.Format(CultureInfo.InvariantCulture, "Video: {0} {1} {2:0.0}/{3:0.0}", Path.GetFileName(LoadedPath), state, GetCurrentPosition(), Duration));
+			}
 		}
 	}
 
