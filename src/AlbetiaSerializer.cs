@@ -1,10 +1,33 @@
 using System.Runtime.Serialization.Formatters.Binary;
+using System.Runtime.Serialization;
+using System.Collections.Generic;
 using System;
 using System.IO;
 
 namespace Albetia {
     public class AlbetiaSerializer {
         public const string EXTENTION = ".PDAT";
+
+        /// <summary>
+        /// Lets a file load only the types the saved caches hold: AlbetiaApplicationData saves a
+        /// string, AlbetiaFetcherCache saves itself. A file naming any other type fails to load.
+        /// </summary>
+        private class CacheBinder : SerializationBinder {
+            private static readonly Type[] ALLOWED = {
+                typeof(AlbetiaFetcherCache), typeof(List<AlbetiaFetcherCacheValue>), typeof(AlbetiaFetcherCacheValue),
+                typeof(AlbetiaWWWData), typeof(AlbetiaURL), typeof(Uri)
+            };
+
+            public override Type BindToType(string assemblyName, string typeName) {
+                foreach (Type type in ALLOWED) {
+                    if (type.FullName == typeName) {
+                        return type;
+                    }
+                }
+
+                throw new SerializationException("A cache file may not hold " + typeName);
+            }
+        }
 
         /// <summary>
         /// Null bytes write nothing and leave any existing file unchanged. FileMode.Create replaces
@@ -46,8 +69,8 @@ namespace Albetia {
         }
 
         /// <summary>
-        /// Returns null when the file is missing or cannot be deserialized. Callers must cast the
-        /// result.
+        /// Returns null when the file is missing, cannot be deserialized or names a type that the
+        /// caches do not hold. Callers must cast the result.
         /// </summary>
         public static object Load(string fname) {
             object returnVal = null;
@@ -56,6 +79,7 @@ namespace Albetia {
             try {
                 if (File.Exists(UnityEngine.Application.persistentDataPath + "/" + fname + EXTENTION)) {
                     BinaryFormatter binaryFormatter = new BinaryFormatter();
+                    binaryFormatter.Binder = new CacheBinder();
                     stream = File.Open(UnityEngine.Application.persistentDataPath + "/" + fname + EXTENTION, FileMode.Open);
                     returnVal = binaryFormatter.Deserialize(stream);
                 }

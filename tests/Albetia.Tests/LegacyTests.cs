@@ -199,6 +199,10 @@ namespace Albetia.Tests
 			Engine.RunSeconds(0.2f);
 			Assert.All(files, f => Assert.True(File.Exists(Path.Combine(DataPath, f)), f));
 
+			// a file of another type is not loaded
+			AlbetiaSerializer.Save(new List<int> { 1 }, "51_other");
+			Assert.Null(AlbetiaSerializer.Load("51_other"));
+
 			server.Stop();
 			Assert.Equal("home-1", Start(51, 1, "unreachable", true).HomePage);
 		}
