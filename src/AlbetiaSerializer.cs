@@ -46,16 +46,19 @@ namespace Albetia {
         }
 
         /// <summary>
-        /// Writes to persistentDataPath/fname.PDAT. Any error is swallowed, so the caller gets no
-        /// signal that the save failed.
+        /// Writes to persistentDataPath/fname.PDAT. The object is serialized before the file is
+        /// replaced, so a failed serialization keeps the previous save. Any error is swallowed, so
+        /// the caller gets no signal that the save failed.
         /// </summary>
         public static void Save(object obj, string fname) {
             FileStream stream = null;
 
             try {
                 BinaryFormatter binaryFormatter = new BinaryFormatter();
+                MemoryStream serialized = new MemoryStream();
+                binaryFormatter.Serialize(serialized, obj);
                 stream = File.Create(UnityEngine.Application.persistentDataPath + "/" + fname + EXTENTION);
-                binaryFormatter.Serialize(stream, obj);
+                serialized.WriteTo(stream);
             }
             catch (Exception) {
                 // do nothing

@@ -199,7 +199,8 @@ namespace Albetia.Tests
 			Engine.RunSeconds(0.2f);
 			Assert.All(files, f => Assert.True(File.Exists(Path.Combine(DataPath, f)), f));
 
-			// a file of another type is not loaded
+			// a save that fails to serialize keeps the previous file; a file of another type is not loaded
+			AlbetiaSerializer.Save(this, "51_Albetia.AlbetiaFetcherCache");
 			AlbetiaSerializer.Save(new List<int> { 1 }, "51_other");
 			Assert.Null(AlbetiaSerializer.Load("51_other"));
 
