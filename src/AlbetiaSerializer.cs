@@ -40,9 +40,13 @@ namespace Albetia {
 
             FileStream FileStream = File.Open(path, FileMode.Create);
 
-            BinaryWriter writer = new BinaryWriter(FileStream);
-            writer.Write(bytes);
-            FileStream.Close();
+            try {
+                BinaryWriter writer = new BinaryWriter(FileStream);
+                writer.Write(bytes);
+            }
+            finally {
+                FileStream.Close();
+            }
         }
 
         /// <summary>
