@@ -45,7 +45,7 @@ namespace Albetia
         private IEnumerator GetWWWRoutine()
         {
             fetcher = new WWW(originalUrl.Url);
-            while (!fetcher.isDone)
+            while (fetcher != null && !fetcher.isDone)
             {
                 progress = fetcher.progress;
                 yield return null;
@@ -58,7 +58,7 @@ namespace Albetia
         {
             Dispose();
             
-            fetcher = new WWW(originalUrl.Url);
+            CMSApplication.Instance.StartCoroutine(GetWWWRoutine());
         }
 
         /// <summary>
