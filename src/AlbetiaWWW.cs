@@ -205,7 +205,7 @@ namespace Albetia
                 {
                     return SimpleJSON.JSON.Parse(Data);
                 }
-                catch (UnityException e)
+                catch (Exception e)
                 {
 
                 }
