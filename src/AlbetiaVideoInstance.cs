@@ -81,12 +81,14 @@ namespace Albetia
 
         /// <summary>
         /// isReady must be set before the queued action is replayed. Play, Pause, Resume and Stop
-        /// each test it and would otherwise only queue the request again.
+        /// each test it and would otherwise only queue the request again. The callbacks registered
+        /// while the stream was not ready run then.
         /// </summary>
         private void OnLoadCompleteCallback()
         {
             isReady = true;
             ProcessQueueAction();
+            InvokeCallbacks();
         }
 
         /// <summary>
@@ -447,7 +449,7 @@ namespace Albetia
 
             Renderer rend = obj.GetComponent<Renderer>();
             if (rend == null)
-                rend = obj.AddComponent<Renderer>();
+                rend = obj.AddComponent<MeshRenderer>();
 
             // set the color mask range etc
             SetMaskColor(hexColor, slope, threshold);

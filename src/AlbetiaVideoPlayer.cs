@@ -180,7 +180,7 @@ namespace Albetia
                 // attempt to prevent miracle access violation error which really does not make sense
                 // if isLoading is true, it will wait until it loads before unloading
                 // otherwise if isLoading = false, we will just unload immediately
-                if (isLoading)
+                while (isLoading)
                     yield return null;
 
                 // stop any playback
@@ -207,10 +207,13 @@ namespace Albetia
                 AlbetiaVideoPlayer.Instance.Player.Load(path, VideoPlayerHelper.MediaType.ON_TEXTURE_FULLSCREEN, false, 0.0f);
 
                 // do a blocking update for minimum of a single frame or until its complete
-                while (AlbetiaVideoPlayer.Instance.Player.GetStatus() != VideoPlayerHelper.MediaState.READY)
+                VideoPlayerHelper.MediaState status;
+                while ((status = AlbetiaVideoPlayer.Instance.Player.GetStatus()) != VideoPlayerHelper.MediaState.READY &&
+                    status != VideoPlayerHelper.MediaState.ERROR)
                 {
                     // Polled once per frame; the callbacks below run only after the status reaches
-                    // READY.
+                    // READY or ERROR. After ERROR the caller is ready with no stream, and its
+                    // update then reports the error state.
                     yield return null;
                 }
 
@@ -219,8 +222,9 @@ namespace Albetia
 
                 isLoading = false;
 
-                // need to let caller know this has been completed first
-                if (loadingCallback != null)
+                // need to let caller know this has been completed first; a caller whose unload has
+                // already begun was told the stream is gone and is not told it is ready
+                if (loadingCallback != null && !isUnloading)
                 {
                     // This marks the instance ready and replays its queued action, so the texture
                     // ID must already be set.

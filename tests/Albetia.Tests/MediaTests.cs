@@ -157,8 +157,14 @@ namespace Albetia.Tests
 		{
 			byte[] firstMovie = WriteVideo(1031, 2031, "Clip1031", 5000);
 			byte[] secondMovie = WriteVideo(1032, 2032, "Clip1032", 6000);
+			WriteVideo(1033, 2033, "Clip1033", 5000);
 			GameObject first = StartVideo(1031);
 
+			// a video whose saved file is gone errors and lets the next one load
+			VisualObject gone = LoadVideo(1033);
+			File.Delete(Path.Combine(DataPath, "Clip1033.mp4"));
+			gone.Spawn();
+			Engine.RunFrames(10);
 			GameObject second = LoadVideo(1032).Spawn();
 			RunUntil(() => Rendering(second));
 			Assert.False(Rendering(first));
@@ -168,11 +174,25 @@ namespace Albetia.Tests
 			// the first marker lost and found again takes the stream back
 			second.SetActive(false);
 			first.SetActive(false);
+			// a caller reusing the unloaded instance is told once its stream is ready again
+			bool ready = false;
+			AlbetiaVideoInstance.ConstructNewInstance(firstMovie, "Clip1031", "mp4", () => ready = true);
 			first.SetActive(true);
 			RunUntil(() => Rendering(first));
+			Assert.True(ready);
 			Assert.False(Rendering(second));
 			Assert.Equal(firstMovie, File.ReadAllBytes(Player.LoadedPath));
 			Assert.Equal(VideoPlayerHelper.MediaState.PLAYING, Player.GetStatus());
+
+			// the first marker found again while the second's stream is still loading keeps it
+			second.SetActive(true);
+			Engine.RunFrames(1);
+			first.SetActive(false);
+			first.SetActive(true);
+			Engine.RunSeconds(1.0f);
+			Assert.True(Rendering(first));
+			Assert.False(Rendering(second));
+			Assert.Equal(firstMovie, File.ReadAllBytes(Player.LoadedPath));
 		}
 
 		[Fact]
