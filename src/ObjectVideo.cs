@@ -26,13 +26,12 @@ namespace Albetia
 
         protected override void ParseData (AlbetiaJSONValue json) 
         {
-            // An unparsable hex leaves the colour at its default (0,0,0,0), since the TryParse
-            // result is ignored.
+            // An unparsable hex gives the default chroma key, 40a74a.
             hexColor = ConvertHexKey (json.GetNode ("ChromaKeyHex").GetString ());
-            // float.Parse throws on a missing or non-numeric value and uses the current culture,
-            // so "0,5" and "0.5" can read differently.
-            slope = float.Parse (json.GetNode ("Slope").GetString ());
-            threshold = float.Parse (json.GetNode ("Threshold").GetString ());
+            // float.Parse throws on a missing or non-numeric value; the invariant culture reads the
+            // CMS's "0.5" the same way whatever the device's locale.
+            slope = float.Parse (json.GetNode ("Slope").GetString (), System.Globalization.CultureInfo.InvariantCulture);
+            threshold = float.Parse (json.GetNode ("Threshold").GetString (), System.Globalization.CultureInfo.InvariantCulture);
             animState = new ObjectVideoAnimationState (json.GetNode ("ObjectVideoAnimation"));
 
             if (!json.GetNode ("File").IsNullNode ()) 
@@ -53,7 +52,8 @@ namespace Albetia
         {
             Color r_color = new Color ();
             // The CMS stores the colour without '#', e.g. "00FF00" becomes "#00FF00".
-            ColorUtility.TryParseHtmlString ("#" + htmlHex, out r_color);
+            if (!ColorUtility.TryParseHtmlString ("#" + htmlHex, out r_color))
+                ColorUtility.TryParseHtmlString ("#40a74a", out r_color);
             return r_color;
         }
 

@@ -16,12 +16,13 @@ namespace Albetia
         }
 
         /// <summary>
-        /// On a failed parse the colour keeps the value it was given before the call.
+        /// On a failed parse the colour is the default chroma key, 40a74a.
         /// </summary>
         private Color ConvertHexKey(string htmlHex)
         {
             Color outputColor = new Color();
-            ColorUtility.TryParseHtmlString("#" + htmlHex, out outputColor);
+            if (!ColorUtility.TryParseHtmlString("#" + htmlHex, out outputColor))
+                ColorUtility.TryParseHtmlString("#40a74a", out outputColor);
             return outputColor;
         }
 

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.IO;
 using System.Linq;
 using UnityEngine;
@@ -134,10 +135,20 @@ namespace Albetia.Tests
 				completeWhenCalled &= o.IsComplete;
 			});
 
-			CMSApplication.Instance.Fetcher.FetchAPI(APIEndpointType.Scene, 300, AlbetiaWWWTaskManager.TaskType.STATIC);
-			RunUntil(() => scene != null);
-			scene.FetchResources();
-			RunUntil(() => loaded.Count >= 8 && scene.IsReady());
+			// on a device whose locale writes decimals with a comma, as the records are read
+			CultureInfo culture = CultureInfo.CurrentCulture;
+			CultureInfo.CurrentCulture = new CultureInfo("de-DE");
+			try
+			{
+				CMSApplication.Instance.Fetcher.FetchAPI(APIEndpointType.Scene, 300, AlbetiaWWWTaskManager.TaskType.STATIC);
+				RunUntil(() => scene != null);
+				scene.FetchResources();
+				RunUntil(() => loaded.Count >= 8 && scene.IsReady());
+			}
+			finally
+			{
+				CultureInfo.CurrentCulture = culture;
+			}
 			Engine.RunFrames(10);
 
 			Assert.Equal(Enumerable.Range(301, 8), loaded.OrderBy(id => id));
@@ -153,6 +164,7 @@ namespace Albetia.Tests
 			Assert.Equal("Root_model.g3dj", spawned[2].name);
 			Assert.NotNull(spawned[3].GetComponent<AlbetiaVideoController>());
 			Assert.Same(UnityEngine.Object.FindObjectOfType<AlbetiaVideoInstance>().MovieMaterial, spawned[3].GetComponent<Renderer>().sharedMaterial);
+			Assert.Equal(0.5f, spawned[3].GetComponent<Renderer>().sharedMaterial.GetFloat(AlbetiaVideoInstance.SLOPE_KEY));
 			Assert.Equal(3, spawned[4].GetComponent<Renderer>().sharedMaterial.mainTexture.width);
 			Assert.NotNull(spawned[4].GetComponent<AlbetiaClickableObject>());
 			Assert.NotNull(spawned[5].GetComponent<AlbetiaaudController>());
