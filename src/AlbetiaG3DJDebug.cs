@@ -206,9 +206,10 @@ namespace Albetia
         private string GetTime()
         {
             StringBuilder builder = new StringBuilder ();
-            builder.Append (DateTime.Now.Minute).Append (":").
-                Append (DateTime.Now.Second).Append (":").
-                Append (DateTime.Now.Millisecond).
+            DateTime now = DateTime.Now;
+            builder.Append (now.Minute).Append (":").
+                Append (now.Second).Append (":").
+                Append (now.Millisecond).
                 Append (": - ");
             return builder.ToString ();
         }

@@ -62,7 +62,8 @@ namespace Albetia
 			}
 
 			// we do not let adding the same renderer again
-			// just to keep the size minimal
+			// just to keep the size minimal; destroyed nodes are dropped here
+			trackers [ID].RemoveAll (node => node == null);
 			if (!trackers [ID].Contains (rend)) {
 				trackers [ID].Add (rend);
 			}
@@ -92,8 +93,8 @@ namespace Albetia
 				for (int i = 0; i < refList.Count; ++i) {
 					var reference = refList [i];
 
-					// Destroyed nodes compare equal to null under Unity's rules and are skipped,
-					// but they stay in the list.
+					// Destroyed nodes compare equal to null under Unity's rules and are skipped;
+					// AddTracker drops them from the list.
 					if (reference != null) {
 						reference.SetMaterial (trackedMaterials [ID]);
 					}

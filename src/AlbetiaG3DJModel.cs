@@ -67,9 +67,9 @@ namespace Albetia
 
         private void ParseModel(AlbetiaJSON json)
         {
-            // Element 0 of "version" is stored as minor and element 1 as major.
-            minorID = json.GetNode("version").GetNode(0).GetInt(0);
-            majorID = json.GetNode("version").GetNode(1).GetInt(0);
+            // "version" lists the major number first, then the minor: [0, 1] is version 0.1.
+            majorID = json.GetNode("version").GetNode(0).GetInt(0);
+            minorID = json.GetNode("version").GetNode(1).GetInt(0);
             id = json.GetNode("id").GetString("NULL");
             int size = json.GetNode("meshes").Count();
             for (int i = 0; i < size; ++i)

@@ -286,7 +286,8 @@ namespace Albetia
         {
             //Load sprites from resources
             sprites = Resources.LoadAll<Sprite>(atlasName);
-            // If there is no Image, Update returns early and the frame never advances.
+            // If there is no Image or the atlas holds no sprites, Update returns early and the
+            // frame never advances.
             img = gameObject.GetComponent<Image>();
 
             //Assign start index
@@ -296,7 +297,7 @@ namespace Albetia
         // Update called once per frame
         void Update()
         {
-            if (img == null)
+            if (img == null || sprites.Length == 0)
             {
                 return;
             }
