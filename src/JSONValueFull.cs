@@ -391,7 +391,7 @@ namespace Albetia
         {
             SimpleJSON.JSONArray array = (_NODE.AsArray);
 
-            int max = array.Count;
+            int max = array == null ? 0 : array.Count;
 
             if (max != 2)
             {
@@ -408,7 +408,7 @@ namespace Albetia
         {
             SimpleJSON.JSONArray array = (_NODE.AsArray);
 
-            int max = array.Count;
+            int max = array == null ? 0 : array.Count;
 
             if (max != 2)
             {
@@ -425,7 +425,7 @@ namespace Albetia
         {
             SimpleJSON.JSONArray array = (_NODE.AsArray);
 
-            int max = array.Count;
+            int max = array == null ? 0 : array.Count;
 
             if (max != 3)
             {
@@ -439,7 +439,7 @@ namespace Albetia
         {
             SimpleJSON.JSONArray array = (_NODE.AsArray);
 
-            int max = array.Count;
+            int max = array == null ? 0 : array.Count;
 
             if (max != 3)
             {
@@ -457,7 +457,7 @@ namespace Albetia
         {
             SimpleJSON.JSONArray array = (_NODE.AsArray);
 
-            int max = array.Count;
+            int max = array == null ? 0 : array.Count;
 
             if (max != 4)
             {
@@ -471,7 +471,7 @@ namespace Albetia
         {
             SimpleJSON.JSONArray array = (_NODE.AsArray);
 
-            int max = array.Count;
+            int max = array == null ? 0 : array.Count;
 
             if (max != 4)
             {
@@ -489,7 +489,7 @@ namespace Albetia
         {
             SimpleJSON.JSONArray array = (_NODE.AsArray);
 
-            int max = array.Count;
+            int max = array == null ? 0 : array.Count;
 
             if (max != 4)
             {
@@ -519,7 +519,7 @@ namespace Albetia
         {
             SimpleJSON.JSONArray array = (_NODE.AsArray);
 
-            int max = array.Count;
+            int max = array == null ? 0 : array.Count;
 
             if (max != 4)
             {
@@ -537,7 +537,7 @@ namespace Albetia
         {
             SimpleJSON.JSONArray array = (_NODE.AsArray);
 
-            int size = array.Count;
+            int size = array == null ? 0 : array.Count;
 
             if (size < 3)
             {
@@ -554,7 +554,7 @@ namespace Albetia
         {
             SimpleJSON.JSONArray array = (_NODE.AsArray);
 
-            int size = array.Count;
+            int size = array == null ? 0 : array.Count;
 
             if (size != 4)
             {
@@ -568,7 +568,7 @@ namespace Albetia
         {
             SimpleJSON.JSONArray array = (_NODE.AsArray);
 
-            int size = array.Count;
+            int size = array == null ? 0 : array.Count;
 
             if (size < 3)
             {
@@ -582,7 +582,7 @@ namespace Albetia
         {
             SimpleJSON.JSONArray array = (_NODE.AsArray);
 
-            int size = array.Count;
+            int size = array == null ? 0 : array.Count;
 
             if (size != 4)
             {

@@ -40,7 +40,7 @@ namespace Albetia.Tests
 		[Fact]
 		public void JsonTextReadsChainedLookupsAndFallsBackToDefaults()
 		{
-			AlbetiaJSON json = new AlbetiaJSON("{\"Title\":\"T\",\"Event\":{\"URL\":\"u\"},\"Ids\":[4,5,6]}");
+			AlbetiaJSON json = new AlbetiaJSON("{\"Title\":\"T\",\"Event\":{\"URL\":\"u\"},\"Ids\":[4,5,6],\"Pos\":\"not a vector\"}");
 
 			Assert.Equal("T", json["Title"].GetString());
 			Assert.Equal("u", json["Event"]["URL"].GetString());
@@ -51,6 +51,13 @@ namespace Albetia.Tests
 			Assert.True(json["Event"]["Nothing"][3]["Deeper"].IsNullNode());
 			Assert.Equal(7, json["Ids"][9].GetInt(7));
 			Assert.Equal("NULL", json["Missing"]["Key"].GetString());
+
+			// A present value of the wrong shape gives the default too (G3DJ nodes read "scale" this way).
+			Assert.Equal(Vector2.zero, json["Pos"].GetVector2());
+			Assert.Equal(new Vector2(1, 2), json["Pos"].GetVector2(new Vector2(1, 2)));
+			Assert.Equal(Vector3.one, json["Pos"].GetVector3(Vector3.one));
+			Assert.Equal(Quaternion.identity, json["Title"].GetQuaternion());
+			Assert.Equal(Color.red, json["Ids"][0].GetColorRGB(Color.red));
 
 			// Malformed and empty text (a failed request's DataAsText) read as a null document.
 			foreach (string bad in new[] { "{\"Title\":", string.Empty })
