@@ -35,6 +35,14 @@ namespace Albetia
             // send GET request to get application ID
             AlbetiaHTTPManager.Instance.Request(AlbetiaAPIHelper.GetAPIURL(APIEndpointType.Application, CMSApplication.Instance.projectID), delegate (HTTPResponse request, AlbetiaHTTPManager.RequestState status)
             {
+                // A request that got no answer, or an error other than the 404 read below, shows a
+                // connection error, and fetching stays blocked.
+                if (status == AlbetiaHTTPManager.RequestState.FAILED && request.StatusCode != 404)
+                {
+                    AlbetiaMessageNotification.Instance.SendNotification(AlbetiaMessageNotification.NotificationType.ERROR, AlbetiaMessageNotification.NotificationCategory.CONNECTION, "Failed to load the app. Please check your internet connection and retry.");
+                    return;
+                }
+
                 AlbetiaJSON appIDFetcher = new AlbetiaJSON(request.DataAsText, delegate (AlbetiaJSON finishedJSON)
                 {
                     // A missing ID or a 404 code stops here with an error notification, and

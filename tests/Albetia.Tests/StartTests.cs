@@ -147,7 +147,8 @@ namespace Albetia.Tests
 			LoadARScene("html");
 			AlbetiaGenericNotificationListener notification = UnityEngine.Object.FindObjectOfType<AlbetiaGenericNotificationListener>();
 			RunUntil(() => notification.retry.gameObject.activeInHierarchy);
-			Assert.Equal("Error - Html", notification.messageType.text);
+			Assert.Equal("Error - Connection", notification.messageType.text);
+			Assert.Contains("check your internet connection", notification.message.text);
 
 			Serve(SampleContent(), port);
 			notification.retry.onClick.Invoke();
