@@ -28,21 +28,21 @@ namespace Albetia
 
         public JSCommMessage(UniWebViewMessage message)
         {
-            // An empty ID gives -1 and an invalid message. A non-numeric ID makes int.Parse throw
-            // FormatException.
-            id = string.IsNullOrEmpty(message.args["ID"]) ? -1 : int.Parse(message.args["ID"]);
+            // A missing, empty or non-numeric ID gives -1 and an invalid message.
+            string idArg;
+            id = message.args.TryGetValue("ID", out idArg) && int.TryParse(idArg, out id) ? id : -1;
+            scheme = message.scheme;
 
             if (id == -1)
                 return;
 
-            // A repeated ID keeps its id but leaves the other fields at their defaults, with valid
-            // false. The ack can still carry the ID.
+            // A repeated ID keeps its id and scheme but leaves the other fields at their defaults,
+            // with valid false. The ack can still carry both.
             if (previousID.Contains(id))
                 return;
 
             previousID.Add(id);
 
-            scheme = message.scheme;
             path = message.path;
             raw = message.rawMessage;
             args = message.args;
@@ -151,10 +151,9 @@ namespace Albetia
             // ack the scheme as soon as its received for callback
             var msg = new StringBuilder();
 
-            // Produces, for example, OnUnitySchemaAck(albetia,17) with the scheme unquoted. The
-            // ack goes out before the validity check, so repeats and invalid messages are
-            // acknowledged too.
-            msg.Append(SCHEMA_ACK_FUNC).Append("(").Append(message.Scheme).Append(",").Append(message.ID).Append(")");
+            // Produces, for example, OnUnitySchemaAck('albetia',17). The ack goes out before the
+            // validity check, so repeats and invalid messages are acknowledged too.
+            msg.Append(SCHEMA_ACK_FUNC).Append("('").Append(message.Scheme).Append("',").Append(message.ID).Append(")");
 
             HTMLTemplate.Instance.PerformExternalJSCall(msg.ToString());
 

@@ -355,10 +355,9 @@ namespace Albetia.Tests
 			Assert.Equal(new List<int> { 5211, 5212 }, got);
 			List<string> acks = Scripts().FindAll(js => js.StartsWith("OnUnitySchemaAck("));
 			Assert.Equal(3, acks.Count);
-			Assert.Contains("albetia", acks[0]);
-			Assert.EndsWith(",5211)", acks[0]);
-			Assert.EndsWith(",5211)", acks[1]);
-			Assert.EndsWith(",5212)", acks[2]);
+			Assert.Equal("OnUnitySchemaAck('albetia',5211)", acks[0]);
+			Assert.Equal("OnUnitySchemaAck('albetia',5211)", acks[1]);
+			Assert.Equal("OnUnitySchemaAck('albetia',5212)", acks[2]);
 		}
 
 		// ---- the scene ----
