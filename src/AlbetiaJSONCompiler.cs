@@ -2,6 +2,7 @@ using UnityEngine;
 using Albetia;
 using System.Collections.Generic;
 using System.Text;
+using System.Globalization;
 
 namespace Albetia
 {
@@ -35,9 +36,32 @@ namespace Albetia
 
             public string toJsonValue()
             {
-                // The value is not escaped. A quote in it breaks the JSON, and a null string
-                // becomes "".
-                return "\"" + value + "\"";
+                // A null string is sent as null. Quotes, backslashes and control characters are
+                // escaped, and a single quote as \u0027, so the page's quoted argument stays closed.
+                if (value == null)
+                {
+                    return "null";
+                }
+
+                StringBuilder escaped = new StringBuilder("\"");
+
+                foreach (char c in value)
+                {
+                    if (c == '"' || c == '\\')
+                    {
+                        escaped.Append('\\').Append(c);
+                    }
+                    else if (c < ' ' || c == '\'')
+                    {
+                        escaped.Append("\\u").Append(((int)c).ToString("x4"));
+                    }
+                    else
+                    {
+                        escaped.Append(c);
+                    }
+                }
+
+                return escaped.Append('"').ToString();
             }
         }
 
@@ -52,7 +76,7 @@ namespace Albetia
 
             public string toJsonValue()
             {
-                return "" + value;
+                return value.ToString(CultureInfo.InvariantCulture);
             }
         }
 
@@ -67,9 +91,8 @@ namespace Albetia
 
             public string toJsonValue()
             {
-                // Numbers are formatted with the current culture. In a locale that uses a decimal
-                // comma, this produces invalid JSON.
-                return "" + value;
+                // The invariant culture keeps the decimal point in a locale that uses a comma.
+                return value.ToString(CultureInfo.InvariantCulture);
             }
         }
 
@@ -84,7 +107,7 @@ namespace Albetia
 
             public string toJsonValue()
             {
-                return "" + value;
+                return value.ToString(CultureInfo.InvariantCulture);
             }
         }
 
@@ -182,6 +205,10 @@ namespace Albetia
             // branch above guarantees at least one entry.
             compiler.Remove(compiler.Length - 1, 1);
             compiler.Append("}");
+
+            // The page gets the JSON inside a quoted script argument, where a backslash is itself
+            // an escape, so each one of the string escapes is doubled.
+            compiler.Replace("\\", "\\\\");
 
             // Clears before the call, so an exception in CallFunction still leaves the compiler
             // empty.

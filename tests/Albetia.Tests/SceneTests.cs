@@ -71,6 +71,7 @@ namespace Albetia.Tests
 			RunUntil(() => Sent("SceneLoaded").Count == 1);
 
 			Assert.Equal(612, (int)Sent("SceneLoaded")[0]["triggerID"]);
+			Assert.Equal(JTokenType.Null, Sent("SceneLoaded")[0]["targetID"].Type);
 			Assert.Same(Scene(602, CloudTarget).transform, Spawned(6021).transform.parent);
 			Assert.Empty(exceptions);
 		}
