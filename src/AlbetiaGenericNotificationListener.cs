@@ -24,13 +24,27 @@ namespace Albetia
         /// </summary>
         private Dictionary<AlbetiaMessageNotification.NotificationType, List<AlbetiaMessageNotification.NotificationCategory>> previous = new Dictionary<AlbetiaMessageNotification.NotificationType, List<AlbetiaMessageNotification.NotificationCategory>>();
 
+        private AlbetiaMessageNotification notifier;
+
         private void Awake()
         {
             // Registering in Awake rather than Start means notifications raised by other objects'
             // Start methods are already caught.
+            notifier = AlbetiaMessageNotification.Instance;
             AlbetiaMessageNotification.Instance.AddCallback(AlbetiaMessageNotification.NotificationType.ERROR, new AlbetiaMessageNotification.OnNotificationRecieved(OnNotification));
             AlbetiaMessageNotification.Instance.AddCallback(AlbetiaMessageNotification.NotificationType.FORCE_HIDE, new AlbetiaMessageNotification.OnNotificationRecieved(OnNotification));
             AlbetiaMessageNotification.Instance.AddCallback(AlbetiaMessageNotification.NotificationType.HIDE, new AlbetiaMessageNotification.OnNotificationRecieved(OnNotification));
+        }
+
+        private void OnDestroy()
+        {
+            // The notifier may outlive this panel, so the callbacks added in Awake go with it.
+            if (notifier != null)
+            {
+                notifier.RemoveCallback(AlbetiaMessageNotification.NotificationType.ERROR, new AlbetiaMessageNotification.OnNotificationRecieved(OnNotification));
+                notifier.RemoveCallback(AlbetiaMessageNotification.NotificationType.FORCE_HIDE, new AlbetiaMessageNotification.OnNotificationRecieved(OnNotification));
+                notifier.RemoveCallback(AlbetiaMessageNotification.NotificationType.HIDE, new AlbetiaMessageNotification.OnNotificationRecieved(OnNotification));
+            }
         }
 
         /// <summary>
@@ -50,12 +64,14 @@ namespace Albetia
             }
             else
             {
-                // The history only grows; categories are never removed, so duplicates pile up and
-                // an error recorded once keeps blocking later HIDE notifications of other
-                // categories.
+                // Each category is recorded once per type; a HIDE takes its category out of the
+                // errors below.
                 if (previous.ContainsKey(type))
                 {
-                    previous[type].Add(category);
+                    if (!previous[type].Contains(category))
+                    {
+                        previous[type].Add(category);
+                    }
                 }
                 else
                 {
@@ -67,6 +83,8 @@ namespace Albetia
             // if its a hide notification, check to see if we have an error or warning category here (it takes priority over us hiding the notification)
             if (type == AlbetiaMessageNotification.NotificationType.HIDE && previous.ContainsKey(AlbetiaMessageNotification.NotificationType.ERROR))
             {
+                previous[AlbetiaMessageNotification.NotificationType.ERROR].Remove(category);
+
                 foreach (var item in previous[AlbetiaMessageNotification.NotificationType.ERROR])
                 {
                     // no hiding here just return

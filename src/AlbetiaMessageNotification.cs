@@ -45,8 +45,8 @@ namespace Albetia
         }
 
         /// <summary>
-        /// Null callbacks are ignored. There is no removal, so subscribers remain registered for
-        /// the lifetime of this component.
+        /// Null callbacks are ignored. A subscriber that goes before this component takes its
+        /// callbacks out with RemoveCallback.
         /// </summary>
         public void AddCallback(NotificationType type, OnNotificationRecieved callback)
         {
@@ -62,6 +62,19 @@ namespace Albetia
             else
             {
                 callbacks.Add(type, callback);
+            }
+        }
+
+        public void RemoveCallback(NotificationType type, OnNotificationRecieved callback)
+        {
+            if (callbacks.ContainsKey(type))
+            {
+                callbacks[type] -= callback;
+
+                if (callbacks[type] == null)
+                {
+                    callbacks.Remove(type);
+                }
             }
         }
 

@@ -35,6 +35,18 @@ namespace Albetia.Tests
 			Engine.RunFrames(1);
 
 			Assert.False(content.activeSelf);
+
+			// An error of another category, once shown, is hidden by its own HIDE.
+			AlbetiaMessageNotification.Instance.SendNotification(AlbetiaMessageNotification.NotificationType.ERROR, AlbetiaMessageNotification.NotificationCategory.HTML, "Page failed");
+			Assert.True(content.activeSelf);
+			AlbetiaMessageNotification.Instance.SendNotification(AlbetiaMessageNotification.NotificationType.HIDE, AlbetiaMessageNotification.NotificationCategory.HTML, null);
+			Assert.False(content.activeSelf);
+
+			// A destroyed panel is no longer called.
+			UnityEngine.Object.Destroy(panel);
+			Engine.RunFrames(1);
+			AlbetiaMessageNotification.Instance.SendNotification(AlbetiaMessageNotification.NotificationType.ERROR, AlbetiaMessageNotification.NotificationCategory.CLOUD, "Later");
+			Assert.Equal("Page failed", listener.message.text);
 		}
 	}
 }
