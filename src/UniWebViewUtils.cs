@@ -72,13 +72,13 @@ public class UniWebViewEdgeInsets
 
     public static bool operator ==(UniWebViewEdgeInsets inset1, UniWebViewEdgeInsets inset2)
     {
-        // inset1 must not be null because Equals is called on it. A null inset2 gives false.
-        return inset1.Equals(inset2);
+        // Two nulls are equal, and a null and an inset are not.
+        return object.Equals(inset1, inset2);
     }
 
     public static bool operator !=(UniWebViewEdgeInsets inset1, UniWebViewEdgeInsets inset2)
     {
-        return !inset1.Equals(inset2);
+        return !object.Equals(inset1, inset2);
     }
 }
 
@@ -116,7 +116,7 @@ public struct UniWebViewMessage
     {
         // rawMessage must not be null, since Split is called on it.
         this.rawMessage = rawMessage;
-        string[] strArr = rawMessage.Split(new string[]{"://"}, System.StringSplitOptions.None); 
+        string[] strArr = rawMessage.Split(new string[]{"://"}, 2, System.StringSplitOptions.None); 
 
         // Without "://", scheme, path and args stay null.
         if (strArr.Length < 2)
