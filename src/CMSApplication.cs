@@ -311,8 +311,8 @@ public class CMSApplication : MonoBehaviour
 			{
 				string line;
 
-				// Lines are joined without separators. Any read failure is swallowed, keeping the
-				// text read so far.
+				// Lines are joined without separators. A read failure is logged, keeping the text
+				// read so far.
 				while((line = sr.ReadLine()) != null)
 				{
 					str.Append(line);
@@ -321,9 +321,9 @@ public class CMSApplication : MonoBehaviour
 				sr.Close();
 			}
 		}
-		catch (Exception)
+		catch (Exception e)
 		{
-
+			Debug.LogError("CMSApplication:GetBuildInfo:Failed: " + path + " " + e.Message);
 		}
 
 		return new AlbetiaJSON(str.ToString());
