@@ -143,8 +143,8 @@ namespace Albetia
 
 		/// <summary>
 		/// Registers a handler on a trackable and remembers the pair so it can be unregistered and
-		/// re-registered when the camera toggles. A handler added to a key already present is only
-		/// stored there, not registered.
+		/// re-registered when the camera toggles. A handler added to a key already present joins
+		/// that key's list and is registered as well.
 		/// </summary>
 		public void AddTracker(TrackableBehaviour trackerInstance, ITrackableEventHandler handler)
 		{
@@ -156,6 +156,7 @@ namespace Albetia
 			if(trackables.ContainsKey(trackerInstance))
 			{
 				trackables[trackerInstance].Add(handler);
+				trackerInstance.RegisterTrackableEventHandler(handler);
 				return;
 			}
 

@@ -200,6 +200,13 @@ namespace Albetia.Tests
 			ARCamera.See("default");
 			Engine.RunFrames(1);
 			Assert.True(content.activeInHierarchy);
+
+			// A second handler on the same target is told of its tracking at once.
+			AlbetiaVuforiaObjectHandler second = s.Cylinder.gameObject.AddComponent<AlbetiaVuforiaObjectHandler>();
+			Engine.RunFrames(1);
+			ARCamera.Lose("default");
+			ARCamera.See("default");
+			Assert.True(second.isTracking);
 		}
 
 		[Fact]
