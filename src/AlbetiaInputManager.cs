@@ -214,9 +214,9 @@ namespace Albetia
             float inputx = convertedCoords.x;
             float inputy = convertedCoords.y;
 
-            // x = ((pos-doc_min)*(screen_max-screen_min)/(doc_max-doc_min))+screen_min;
-            float posX = (((float)inputx) - documentScreenRange.x) * (vuforiaScreenRange.y - vuforiaScreenRange.x) / (documentScreenRange.y - documentScreenRange.x) + vuforiaScreenRange.x;
-            float posY = (((float)inputy) - documentScreenRange.x) * (vuforiaScreenRange.y - vuforiaScreenRange.x) / (documentScreenRange.y - documentScreenRange.x) + vuforiaScreenRange.x;
+            // x = pos*screen_size/doc_size on each axis (both ranges start at 0)
+            float posX = ((float)inputx) * vuforiaScreenRange.x / documentScreenRange.x;
+            float posY = ((float)inputy) * vuforiaScreenRange.y / documentScreenRange.y;
 
             Vector2 result = new Vector2(posX, posY);
 

@@ -264,6 +264,12 @@ namespace Albetia.Tests
 			Assert.Single(taps);
 			Assert.Equal(200f, taps[0].x, 3);
 			Assert.Equal(600f, taps[0].y, 3);
+
+			// A square 360x360 document: x is stretched by 1280/360 and y by 720/360.
+			Page("OnEnableCloudAugmentation", "{\"x\":360,\"y\":360}");
+			Page("OnTap", "{\"touchX\":90,\"touchY\":60}");
+			Assert.Equal(320f, taps[1].x, 3);
+			Assert.Equal(600f, taps[1].y, 3);
 		}
 
 		// ---- custom scene events ----
