@@ -37,12 +37,11 @@ namespace Albetia
 
                             if (Physics.Raycast(ray, out hit))
                             {
-                                // The action runs on the hotspot that was hit, which need not be
-                                // this one. Every BaseHotspot in the scene runs this loop, so one
-                                // tap fires once for each hotspot instance.
+                                // Every BaseHotspot in the scene runs this loop, so each one acts
+                                // only when it is the hotspot that was hit.
                                 BaseHotspot hotspot = hit.transform.gameObject.GetComponent<BaseHotspot>();
 
-                                if (hotspot != null)
+                                if (hotspot == this)
                                 {
                                     hotspot.PerformAction();
                                 }

@@ -172,6 +172,15 @@ namespace Albetia.Tests
 			Engine.Touch(point.x, point.y);
 			Engine.RunFrames(1);
 			Assert.Equal("https://example.org/t9-video", MainView().Url);
+
+			// With two hotspots in the scene, a tap on one runs its action once.
+			GameObject other = AlbetiaHelper.GetPlane();
+			other.transform.position = new Vector3(1.5f, 0, 0);
+			CountingHotspot counting = other.AddComponent<CountingHotspot>();
+			point = camera.WorldToScreenPoint(other.transform.position);
+			Engine.Touch(point.x, point.y);
+			Engine.RunFrames(1);
+			Assert.Equal(1, counting.actions);
 		}
 
 		public override void Dispose()
@@ -284,6 +293,24 @@ namespace Albetia.Tests
 			Directory.CreateDirectory(Path.GetDirectoryName(file));
 			File.WriteAllText(file, json);
 			return file;
+		}
+
+		private class CountingHotspot : BaseHotspot
+		{
+			public int actions;
+
+			public override void PerformAction()
+			{
+				actions++;
+			}
+
+			public override void PerformSetup()
+			{
+			}
+
+			public override void PerformUpdate()
+			{
+			}
 		}
 
 		private class RecordingFactory : BaseActionFactory
