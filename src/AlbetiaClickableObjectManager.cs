@@ -96,7 +96,7 @@ namespace Albetia
             // castingCamera must be assigned, or this line throws.
             Ray ray = castingCamera.ScreenPointToRay((Vector3)inputEvent);
             // Hits beyond 100000 units are ignored. RaycastAll returns the hits in no guaranteed
-            // order, so "first hit" is not necessarily the nearest one.
+            // order, so ProcessHits sorts them nearest first.
             RaycastHit[] hits = Physics.RaycastAll(ray, 100000f);
 
             ProcessHits(hits, AlbetiaInputManager.AlbetiaMouseEvent.TOUCH);
@@ -130,6 +130,8 @@ namespace Albetia
             {
                 return;
             }
+
+            System.Array.Sort(hits, (a, b) => a.distance.CompareTo(b.distance));
 
             // Perform Object Action First
             foreach (RaycastHit hit in hits)
