@@ -100,8 +100,8 @@ namespace Albetia
 
 		/// <summary>
 		/// Runs every check. A non-permanent augmentation is shown only while its behaviour is
-		/// enabled and TRACKED. Any other status, an absent behaviour, or a permanent one leads to
-		/// deactivation, with no change on statuses not listed.
+		/// enabled and TRACKED. Any other status or an absent behaviour leads to deactivation, with
+		/// no change on statuses not listed. A permanent one stays as Enable and Disable left it.
 		/// </summary>
 		public override void Check()
 		{
@@ -128,7 +128,7 @@ namespace Albetia
 					DeactivateAugmentation();
 				}
 			}
-			else
+			else if (!onPermanent)
 			{
 				DeactivateAugmentation();
 			}

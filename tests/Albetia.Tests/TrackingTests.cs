@@ -49,6 +49,13 @@ namespace Albetia.Tests
 			ARCamera.See("t8-target-801");
 			Engine.RunFrames(1);
 			Assert.True(scene.activeInHierarchy);
+
+			// A permanent augmentation stays shown once a cloud result enables it.
+			GameObject permanent = new GameObject("t8-permanent");
+			s.Cloud.AddNewAugmentation("t8-permanent-801", true, new Vector2(1, 1), permanent);
+			ARCamera.Cloud("t8-permanent-801", "{}");
+			Engine.RunFrames(1);
+			Assert.True(permanent.activeInHierarchy);
 		}
 
 		[Fact]
