@@ -47,7 +47,8 @@ public class MoveWithCompass : MonoBehaviour
 		if(UnityEngine.Input.compass.timestamp > this._lastCompassUpdateTime)
 		{
 			this._lastCompassUpdateTime = UnityEngine.Input.compass.timestamp; 
-			this.gravity = UnityEngine.Input.gyro.gravity.normalized; 
+			// Without a gyroscope its gravity is zero, so the accelerometer gives the down vector.
+			this.gravity = (UnityEngine.SystemInfo.supportsGyroscope ? UnityEngine.Input.gyro.gravity : UnityEngine.Input.acceleration).normalized; 
 			// Subtracting the raw magnetic vector's component along gravity leaves its horizontal
 			// part. That part points to magnetic north and is used with -gravity as up.
 			this._compassOrientation = Quaternion.Euler(180,0,0) * Quaternion.Inverse(Quaternion.LookRotation((UnityEngine.Input.compass.rawVector - Vector3.Dot(gravity, UnityEngine.Input.compass.rawVector) * gravity),-gravity))*Quaternion.Euler(0,0,180); 
