@@ -48,8 +48,7 @@ namespace Albetia {
 			// A later call for the same scene object replaces the earlier action list rather than
 			// merging with it.
 			actions[header.sceneObjectDatabaseID] = new ActionList(action);
-			// The callback is added on every call, so repeated AddAction on one header runs
-			// OnCustomEvent several times per event.
+			// The header keeps the callback once, however often AddAction is called on it.
 			header.AddEventCallback(OnCustomEvent);
 		}
 

@@ -13,9 +13,10 @@ namespace Albetia {
         private OnHeaderEvent onListenerCallback;
 
         /// <summary>
-        /// Callbacks accumulate, so adding the same handler twice makes it run twice per event.
+        /// Adding a handler that is already registered keeps it once, so it runs once per event.
         /// </summary>
         public void AddEventCallback(OnHeaderEvent action) {
+            onListenerCallback -= action;
             onListenerCallback += action;
         }
 

@@ -123,9 +123,13 @@ namespace Albetia.Tests
 			GameObject content = new GameObject("Content");
 			AlbetiaActionHeader header = content.AddComponent<AlbetiaActionHeader>();
 			header.sceneObjectDatabaseID = 9101;
-			AlbetiaActionExecutor.FindNewExecutor(9100).AddAction(header, new AlbetiaJSON(
-				"[{\"OnEvent\":\"OnVisible\",\"Action\":{\"Type\":\"VisitExternalURL\",\"Delay\":0.5,\"URL\":\"https://example.org/t9-list\"}}," +
-				"{\"OnEvent\":\"OnVisible\",\"Action\":{\"Type\":\"" + key + "\"}}]").Current);
+			// Added twice, as a reload of the content does: the actions still run once.
+			for (int i = 0; i < 2; i++)
+			{
+				AlbetiaActionExecutor.FindNewExecutor(9100).AddAction(header, new AlbetiaJSON(
+					"[{\"OnEvent\":\"OnVisible\",\"Action\":{\"Type\":\"VisitExternalURL\",\"Delay\":0.5,\"URL\":\"https://example.org/t9-list\"}}," +
+					"{\"OnEvent\":\"OnVisible\",\"Action\":{\"Type\":\"" + key + "\"}}]").Current);
+			}
 			HTMLTemplate template = HTMLTemplate.Instance;
 
 			// Start raises OnLoaded, SetActive(false) OnInvisible: neither is the list's event.
