@@ -127,11 +127,16 @@ namespace Albetia
         }
 
         /// <summary>
-        /// Width and height must both be non-zero, otherwise the division produces infinity or NaN.
+        /// A width or height of zero (size not given) counts as a square marker, (1, 1).
         /// For example, w=200 and h=100 gives ratio 2, (0.5*2, 2*2) = (1, 4).
         /// </summary>
         private Vector2 GetNormalizedMarkerSize(int width, int height)
         {
+            if (width == 0 || height == 0)
+            {
+                return new Vector2(1, 1);
+            }
+
             float maxSize = Mathf.Max(height, width);
             float minSize = Mathf.Min(height, width);
             float ratio = maxSize / minSize;

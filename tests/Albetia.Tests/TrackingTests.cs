@@ -27,6 +27,8 @@ namespace Albetia.Tests
 
 			// A scene's trigger registers its target, and the scene hangs under the trigger.
 			TriggerHeader trigger = TriggerHeader.CreateOrFind(801, "t8-target-801", 200, 100);
+			TriggerHeader.CreateOrFind(802, "t8-target-802");
+			Assert.Equal(new Vector2(1, 1), ((AlbetiaImageAugmentation)s.Cloud.Augmentations[1]).Size);
 			GameObject scene = new GameObject("SCENE_PARENT_801");
 			trigger.Attach(scene);
 			Page("OnEnableCloudAugmentation", "{\"x\":360,\"y\":640}");
