@@ -71,7 +71,8 @@ namespace Albetia
         public void DeactivateAugmentation()
         {
             // With no GameObject this falls through, logs the first message and changes nothing.
-            if (augmentation != null && augmentation.activeInHierarchy == false)
+            // Under an inactive parent it still clears its own flag.
+            if (augmentation != null && augmentation.activeSelf == false)
             {
                 return;
             }

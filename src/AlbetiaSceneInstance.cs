@@ -45,8 +45,8 @@ namespace Albetia
                 {
                     AlbetiaJSON t = new AlbetiaJSON(res.DataAsText, (AlbetiaJSON fTriggerJSON) =>
                     {
-                        // assert check that data's valid
-                        if (triggerID != fTriggerJSON["ID"].GetInt())
+                        // assert check that data's valid and the scene was not destroyed meanwhile
+                        if (triggerID != fTriggerJSON["ID"].GetInt() || sceneObject == null)
                         {
                             return;
                         }
@@ -110,8 +110,8 @@ namespace Albetia
                 {
                     AlbetiaJSON t = new AlbetiaJSON(res.DataAsText, (AlbetiaJSON fTriggerJSON) =>
                     {
-                        // assert check that data's valid
-                        if (triggerID != fTriggerJSON["ID"].GetInt())
+                        // assert check that data's valid and the scene was not destroyed meanwhile
+                        if (triggerID != fTriggerJSON["ID"].GetInt() || sceneObject == null)
                         {
                             return;
                         }
