@@ -305,7 +305,7 @@ namespace Albetia
                     continue;
                 }
 
-                if (aug.MetaData == result.MetaData)
+                if (aug.MetaData == result.UniqueTargetId)
                 {
                     aug.Disable();
                 }

@@ -58,6 +58,8 @@ namespace Albetia.Tests
 			ARCamera.Cloud("t8-permanent-801", "{}");
 			Engine.RunFrames(1);
 			Assert.True(permanent.activeInHierarchy);
+			s.Cloud.DisableTracker(new TargetFinder.TargetSearchResult("t8-permanent-801", "{}"));
+			Assert.False(permanent.activeInHierarchy);
 		}
 
 		[Fact]
