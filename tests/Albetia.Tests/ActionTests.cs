@@ -123,9 +123,13 @@ namespace Albetia.Tests
 			GameObject content = new GameObject("Content");
 			AlbetiaActionHeader header = content.AddComponent<AlbetiaActionHeader>();
 			header.sceneObjectDatabaseID = 9101;
-			AlbetiaActionExecutor.FindNewExecutor(9100).AddAction(header, new AlbetiaJSON(
-				"[{\"OnEvent\":\"OnVisible\",\"Action\":{\"Type\":\"VisitExternalURL\",\"Delay\":0.5,\"URL\":\"https://example.org/t9-list\"}}," +
-				"{\"OnEvent\":\"OnVisible\",\"Action\":{\"Type\":\"" + key + "\"}}]").Current);
+			// Added twice, as a reload of the content does: the actions still run once.
+			for (int i = 0; i < 2; i++)
+			{
+				AlbetiaActionExecutor.FindNewExecutor(9100).AddAction(header, new AlbetiaJSON(
+					"[{\"OnEvent\":\"OnVisible\",\"Action\":{\"Type\":\"VisitExternalURL\",\"Delay\":0.5,\"URL\":\"https://example.org/t9-list\"}}," +
+					"{\"OnEvent\":\"OnVisible\",\"Action\":{\"Type\":\"" + key + "\"}}]").Current);
+			}
 			HTMLTemplate template = HTMLTemplate.Instance;
 
 			// Start raises OnLoaded, SetActive(false) OnInvisible: neither is the list's event.
@@ -172,6 +176,15 @@ namespace Albetia.Tests
 			Engine.Touch(point.x, point.y);
 			Engine.RunFrames(1);
 			Assert.Equal("https://example.org/t9-video", MainView().Url);
+
+			// With two hotspots in the scene, a tap on one runs its action once.
+			GameObject other = AlbetiaHelper.GetPlane();
+			other.transform.position = new Vector3(1.5f, 0, 0);
+			CountingHotspot counting = other.AddComponent<CountingHotspot>();
+			point = camera.WorldToScreenPoint(other.transform.position);
+			Engine.Touch(point.x, point.y);
+			Engine.RunFrames(1);
+			Assert.Equal(1, counting.actions);
 		}
 
 		public override void Dispose()
@@ -284,6 +297,24 @@ namespace Albetia.Tests
 			Directory.CreateDirectory(Path.GetDirectoryName(file));
 			File.WriteAllText(file, json);
 			return file;
+		}
+
+		private class CountingHotspot : BaseHotspot
+		{
+			public int actions;
+
+			public override void PerformAction()
+			{
+				actions++;
+			}
+
+			public override void PerformSetup()
+			{
+			}
+
+			public override void PerformUpdate()
+			{
+			}
 		}
 
 		private class RecordingFactory : BaseActionFactory

@@ -27,6 +27,8 @@ namespace Albetia.Tests
 
 			// A scene's trigger registers its target, and the scene hangs under the trigger.
 			TriggerHeader trigger = TriggerHeader.CreateOrFind(801, "t8-target-801", 200, 100);
+			TriggerHeader.CreateOrFind(802, "t8-target-802");
+			Assert.Equal(new Vector2(1, 1), ((AlbetiaImageAugmentation)s.Cloud.Augmentations[1]).Size);
 			GameObject scene = new GameObject("SCENE_PARENT_801");
 			trigger.Attach(scene);
 			Page("OnEnableCloudAugmentation", "{\"x\":360,\"y\":640}");
@@ -49,6 +51,15 @@ namespace Albetia.Tests
 			ARCamera.See("t8-target-801");
 			Engine.RunFrames(1);
 			Assert.True(scene.activeInHierarchy);
+
+			// A permanent augmentation stays shown once a cloud result enables it.
+			GameObject permanent = new GameObject("t8-permanent");
+			s.Cloud.AddNewAugmentation("t8-permanent-801", true, new Vector2(1, 1), permanent);
+			ARCamera.Cloud("t8-permanent-801", "{}");
+			Engine.RunFrames(1);
+			Assert.True(permanent.activeInHierarchy);
+			s.Cloud.DisableTracker(new TargetFinder.TargetSearchResult("t8-permanent-801", "{}"));
+			Assert.False(permanent.activeInHierarchy);
 		}
 
 		[Fact]
@@ -200,6 +211,13 @@ namespace Albetia.Tests
 			ARCamera.See("default");
 			Engine.RunFrames(1);
 			Assert.True(content.activeInHierarchy);
+
+			// A second handler on the same target is told of its tracking at once.
+			AlbetiaVuforiaObjectHandler second = s.Cylinder.gameObject.AddComponent<AlbetiaVuforiaObjectHandler>();
+			Engine.RunFrames(1);
+			ARCamera.Lose("default");
+			ARCamera.See("default");
+			Assert.True(second.isTracking);
 		}
 
 		[Fact]
