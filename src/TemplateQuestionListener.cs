@@ -186,14 +186,14 @@ public class TemplateQuestionListener : MonoBehaviour
 		float roty = json["Transform"][4].GetFloat(0f);
 		float rotz = json["Transform"][5].GetFloat(0f);
 
-		float scalex = json["Transform"][6].GetFloat(1f);
-		float scaley = json["Transform"][7].GetFloat(1f);
-		float scalez = json["Transform"][8].GetFloat(1f);
-		float scaleWhole = json["Transform"][9].GetFloat(1f);
+		float rotw = json["Transform"][6].GetFloat(1f);
+		float scalex = json["Transform"][7].GetFloat(1f);
+		float scaley = json["Transform"][8].GetFloat(1f);
+		float scalez = json["Transform"][9].GetFloat(1f);
 
 		Vector3 pos = new Vector3(posx, posy, posz);
-		Quaternion rot = new Quaternion(rotx, roty, rotz, scalex);
-		Vector3 scalexyz = new Vector3(scaley, scalez, scaleWhole);
+		Quaternion rot = new Quaternion(rotx, roty, rotz, rotw);
+		Vector3 scalexyz = new Vector3(scalex, scaley, scalez);
 		
 
 		parent.transform.localPosition = pos;
