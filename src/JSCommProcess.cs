@@ -119,10 +119,10 @@ namespace Albetia
         private const string SCHEMA_ACK_FUNC = "OnUnitySchemaAck";
 
         // emtpy implementation - these don't require specific schemes
-        private static Action<JSCommProcess> jcomm = null;
+        private static Action<JSCommProcess> noFirstInstanceCallback = null;
 
         #region INSTANCE_AND_LOAD
-        public static JSCommProcess Instance { get { return InstancePool.Get(jcomm); } }
+        public static JSCommProcess Instance { get { return InstancePool.Get(noFirstInstanceCallback); } }
 
         private void Awake()
         {

@@ -84,11 +84,11 @@ namespace Albetia
         }
 
         // Singleton Pattern
-        private static Action<UnityJSComm> ja = (UnityJSComm obj) => { obj.Setup(); };
+        private static Action<UnityJSComm> setupFirstInstance = (UnityJSComm obj) => { obj.Setup(); };
         /// <summary>
-        /// ja is passed to InstancePool.Get and calls Setup on the component it is given.
+        /// setupFirstInstance is passed to InstancePool.Get and calls Setup on the component it is given.
         /// </summary>
-        public static UnityJSComm Instance { get { return InstancePool.Get(ja); } }
+        public static UnityJSComm Instance { get { return InstancePool.Get(setupFirstInstance); } }
 
         private Dictionary<string, SchemaMap> internalSchemes = new Dictionary<string, SchemaMap>();
         private Dictionary<Schemes, Action<AlbetiaJSON>> externalSchemes = new Dictionary<Schemes, Action<AlbetiaJSON>>();
