@@ -29,8 +29,8 @@ namespace Albetia
             HTMLTemplate html = HTMLTemplate.Instance;
             // These values are unused here. They are read only for the effect of obtaining the
             // instances before any content is created.
-            AlbetiaAugmentationController pac = AlbetiaAugmentationController.Instance;
-            AlbetiaCustomEventExecutor pce = AlbetiaCustomEventExecutor.Instance;
+            AlbetiaAugmentationController augmentationController = AlbetiaAugmentationController.Instance;
+            AlbetiaCustomEventExecutor customEventExecutor = AlbetiaCustomEventExecutor.Instance;
 
             // send GET request to get application ID
             AlbetiaHTTPManager.Instance.Request(AlbetiaAPIHelper.GetAPIURL(APIEndpointType.Application, CMSApplication.Instance.projectID), delegate (HTTPResponse request, AlbetiaHTTPManager.RequestState status)
