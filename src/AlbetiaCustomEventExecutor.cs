@@ -12,12 +12,10 @@ namespace Albetia
             {
                 // The setup delegate is passed to InstancePool.Get, so event registration happens
                 // when the pool creates the executor.
-                AlbetiaCustomEventExecutor instance = InstancePool.Get(delegate (AlbetiaCustomEventExecutor obj)
+                return InstancePool.Get(delegate (AlbetiaCustomEventExecutor obj)
                 {
                     obj.Setup();
                 });
-
-                return instance;
             }
         }
 

@@ -15,8 +15,7 @@ namespace Albetia
         {
             get
             {
-                AlbetiaJSONCompiler instance = InstancePool.Get<AlbetiaJSONCompiler>();
-                return instance;
+                return InstancePool.Get<AlbetiaJSONCompiler>();
             }
         }
 
