@@ -27,8 +27,7 @@ namespace Albetia {
 
 		public override ActionBaseTrigger GetInstance(AlbetiaJSON json) {
 			// A missing URL node gives null, so the trigger stays inert.
-			string url = json.GetNode("URL").GetString(null);
-			return new ActionTriggerExternalUrl(url);
+			return new ActionTriggerExternalUrl(json.GetNode("URL").GetString(null));
 		}
 
 		public override ActionBaseTrigger Copy() {

@@ -43,8 +43,7 @@ namespace Albetia {
 		}
 
 		public override ActionBaseTrigger GetInstance(AlbetiaJSON json) {
-			int id = json.GetNode("SceneObject").GetInt(-1);
-			return new ActionTriggerHideSceneObj(id);
+			return new ActionTriggerHideSceneObj(json.GetNode("SceneObject").GetInt(-1));
 		}
 
 		public override ActionBaseTrigger Copy() {

@@ -41,8 +41,7 @@ namespace Albetia {
 		}
 
 		public override ActionBaseTrigger GetInstance(AlbetiaJSON json) {
-			int id = json.GetNode("SceneObject").GetInt(-1);
-			return new ActionTriggerRestartAnimation(id);
+			return new ActionTriggerRestartAnimation(json.GetNode("SceneObject").GetInt(-1));
 		}
 
 		public override ActionBaseTrigger Copy() {
