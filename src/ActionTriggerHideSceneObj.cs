@@ -10,8 +10,8 @@ namespace Albetia {
 		[SerializeField]
 		private int sceneObjID;
 
-		public ActionTriggerHideSceneObj(int sceneID) {
-			sceneObjID = sceneID;
+		public ActionTriggerHideSceneObj(int sceneObjectID) {
+			sceneObjID = sceneObjectID;
 		}
 
 		public ActionTriggerHideSceneObj() {

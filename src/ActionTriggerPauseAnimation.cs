@@ -8,8 +8,8 @@ namespace Albetia {
 		[SerializeField]
 		private int sceneObjID;
 
-		public ActionTriggerPauseAnimation(int sceneID) {
-			sceneObjID = sceneID;
+		public ActionTriggerPauseAnimation(int sceneObjectID) {
+			sceneObjID = sceneObjectID;
 		}
 
 		public ActionTriggerPauseAnimation() {

@@ -8,8 +8,8 @@ namespace Albetia {
 		[SerializeField]
 		private int sceneObjID;
 
-		public ActionTriggerRestartAnimation(int sceneID) {
-			sceneObjID = sceneID;
+		public ActionTriggerRestartAnimation(int sceneObjectID) {
+			sceneObjID = sceneObjectID;
 		}
 
 		public ActionTriggerRestartAnimation() {

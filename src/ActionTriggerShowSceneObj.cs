@@ -10,8 +10,8 @@ namespace Albetia {
 		[SerializeField]
 		private int sceneObjID;
 
-		public ActionTriggerShowSceneObj(int sceneID) {
-			sceneObjID = sceneID;
+		public ActionTriggerShowSceneObj(int sceneObjectID) {
+			sceneObjID = sceneObjectID;
 		}
 
 		public ActionTriggerShowSceneObj() {

@@ -9,8 +9,8 @@ namespace Albetia {
 		[SerializeField]
 		private int sceneObjID;
 
-		public ActionTriggerStartAnimation(int sceneID) {
-			sceneObjID = sceneID;
+		public ActionTriggerStartAnimation(int sceneObjectID) {
+			sceneObjID = sceneObjectID;
 		}
 
 		public ActionTriggerStartAnimation() {

@@ -9,8 +9,8 @@ namespace Albetia {
 		[SerializeField]
 		private int sceneObjID;
 
-		public ActionTriggerStopAnimation(int sceneID) {
-			sceneObjID = sceneID;
+		public ActionTriggerStopAnimation(int sceneObjectID) {
+			sceneObjID = sceneObjectID;
 		}
 
 		public ActionTriggerStopAnimation() {

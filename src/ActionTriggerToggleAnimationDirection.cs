@@ -8,8 +8,8 @@ namespace Albetia {
 		[SerializeField]
 		private int sceneObjID;
 
-		public ActionTriggerToggleAnimationDirection(int sceneID) {
-			sceneObjID = sceneID;
+		public ActionTriggerToggleAnimationDirection(int sceneObjectID) {
+			sceneObjID = sceneObjectID;
 		}
 
 		public ActionTriggerToggleAnimationDirection() {

@@ -10,8 +10,8 @@ namespace Albetia {
 		[SerializeField]
 		private int sceneObjID;
 
-		public ActionTriggerToggleSceneObj(int sceneID) {
-			sceneObjID = sceneID;
+		public ActionTriggerToggleSceneObj(int sceneObjectID) {
+			sceneObjID = sceneObjectID;
 		}
 
 		public ActionTriggerToggleSceneObj() {
