@@ -10,8 +10,8 @@ namespace Albetia {
 		[SerializeField]
 		private int sceneObjID;
 
-		public ActionTriggerHideSceneObj(int sceneID) {
-			sceneObjID = sceneID;
+		public ActionTriggerHideSceneObj(int sceneObjectID) {
+			sceneObjID = sceneObjectID;
 		}
 
 		public ActionTriggerHideSceneObj() {
@@ -43,8 +43,7 @@ namespace Albetia {
 		}
 
 		public override ActionBaseTrigger GetInstance(AlbetiaJSON json) {
-			int id = json.GetNode("SceneObject").GetInt(-1);
-			return new ActionTriggerHideSceneObj(id);
+			return new ActionTriggerHideSceneObj(json.GetNode("SceneObject").GetInt(-1));
 		}
 
 		public override ActionBaseTrigger Copy() {

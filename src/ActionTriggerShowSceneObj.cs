@@ -10,8 +10,8 @@ namespace Albetia {
 		[SerializeField]
 		private int sceneObjID;
 
-		public ActionTriggerShowSceneObj(int sceneID) {
-			sceneObjID = sceneID;
+		public ActionTriggerShowSceneObj(int sceneObjectID) {
+			sceneObjID = sceneObjectID;
 		}
 
 		public ActionTriggerShowSceneObj() {
@@ -43,8 +43,7 @@ namespace Albetia {
 		}
 
 		public override ActionBaseTrigger GetInstance(AlbetiaJSON json) {
-			int id = json.GetNode("SceneObject").GetInt(-1);
-			return new ActionTriggerShowSceneObj(id);
+			return new ActionTriggerShowSceneObj(json.GetNode("SceneObject").GetInt(-1));
 		}
 
 		public override ActionBaseTrigger Copy() {

@@ -9,8 +9,8 @@ namespace Albetia {
 		[SerializeField]
 		private int sceneObjID;
 
-		public ActionTriggerStartAnimation(int sceneID) {
-			sceneObjID = sceneID;
+		public ActionTriggerStartAnimation(int sceneObjectID) {
+			sceneObjID = sceneObjectID;
 		}
 
 		public ActionTriggerStartAnimation() {
@@ -43,8 +43,7 @@ namespace Albetia {
 		}
 
 		public override ActionBaseTrigger GetInstance(AlbetiaJSON json) {
-			int id = json.GetNode("SceneObject").GetInt(-1);
-			return new ActionTriggerStartAnimation(id);
+			return new ActionTriggerStartAnimation(json.GetNode("SceneObject").GetInt(-1));
 		}
 
 		public override ActionBaseTrigger Copy() {

@@ -8,8 +8,8 @@ namespace Albetia {
 		[SerializeField]
 		private int sceneObjID;
 
-		public ActionTriggerToggleAnimationDirection(int sceneID) {
-			sceneObjID = sceneID;
+		public ActionTriggerToggleAnimationDirection(int sceneObjectID) {
+			sceneObjID = sceneObjectID;
 		}
 
 		public ActionTriggerToggleAnimationDirection() {
@@ -35,8 +35,7 @@ namespace Albetia {
 		}
 
 		public override ActionBaseTrigger GetInstance(AlbetiaJSON json) {
-			int id = json.GetNode("SceneObject").GetInt(-1);
-			return new ActionTriggerToggleAnimationDirection(id);
+			return new ActionTriggerToggleAnimationDirection(json.GetNode("SceneObject").GetInt(-1));
 		}
 
 		public override ActionBaseTrigger Copy() {
