@@ -21,7 +21,7 @@ namespace Albetia
         /// </summary>
         override public GameObject Spawn()
         {
-            GameObject go = GameObject.Instantiate(localCache) as GameObject;
+            GameObject go = GameObject.Instantiate(localCache);
             go.name = name;
 
             // The click action is only attached when the record carried a link; without one the

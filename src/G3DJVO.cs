@@ -23,7 +23,7 @@ namespace Albetia
         /// </summary>
         override public GameObject Spawn()
         {
-            GameObject go = GameObject.Instantiate(localCache) as GameObject;
+            GameObject go = GameObject.Instantiate(localCache);
             go.name = name;
             // we handle this variable as part of this particular class
             // as we don't want it in the prefab

@@ -19,7 +19,7 @@ namespace Albetia
 
         override public GameObject Spawn()
         {
-            GameObject go = GameObject.Instantiate(localCache) as GameObject;
+            GameObject go = GameObject.Instantiate(localCache);
 
             if (!string.IsNullOrEmpty(url))
             {

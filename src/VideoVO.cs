@@ -35,7 +35,7 @@ namespace Albetia
 
         override public GameObject Spawn()
         {
-            GameObject go = GameObject.Instantiate(localCache) as GameObject;
+            GameObject go = GameObject.Instantiate(localCache);
             go.name = name;
 
             // Each copy gets its own controller pointing at the shared video instance.

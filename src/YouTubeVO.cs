@@ -38,7 +38,7 @@ namespace Albetia
 
         override public GameObject Spawn()
         {
-            GameObject go = GameObject.Instantiate(localCache) as GameObject;
+            GameObject go = GameObject.Instantiate(localCache);
             go.name = name;
 
             go.AddComponent<AlbetiaClickableObject>().SetAction(new OpenYoutubeAction(url));
