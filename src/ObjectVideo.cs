@@ -13,7 +13,7 @@ namespace Albetia
 
     [System.Obsolete("Module Replaced. Objects now handled via VisualObject though SceneManager.")]
     public class ObjectVideo : StreamObject {
-        private AlbetiaVideoInstance tex;
+        private AlbetiaVideoInstance video;
         private Color hexColor;
         private float slope;
         private float threshold;
@@ -70,8 +70,8 @@ namespace Albetia
 
                     // With no movie the template is a bare plane; the controller below is still
                     // added with a null video, and its calls then do nothing.
-                    if (tex != null) {
-                        tex.AttachGreenVideo (target, HexKey, slope, threshold);
+                    if (video != null) {
+                        video.AttachGreenVideo (target, HexKey, slope, threshold);
                     }
 
                     spawnedObject = target;
@@ -82,7 +82,7 @@ namespace Albetia
                 GameObject spawn = GameObject.Instantiate (spawnedObject);
                 // Each clone gets its own controller, and it starts playing in Set when ShouldPlay
                 // allows.
-                spawn.AddComponent<AlbetiaVideoController>().Set(tex);
+                spawn.AddComponent<AlbetiaVideoController>().Set(video);
                 spawn.SetActive (true);
                 return spawn;
             }
@@ -92,7 +92,7 @@ namespace Albetia
 
         private void OnFetchComplete (StreamObject obj) 
         {
-            tex = obj.Stream<ObjectFile> ().Movie;
+            video = obj.Stream<ObjectFile> ().Movie;
             Complete ();
         }
     }

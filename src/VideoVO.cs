@@ -26,7 +26,7 @@ namespace Albetia
             return outputColor;
         }
 
-        private AlbetiaVideoInstance tex;
+        private AlbetiaVideoInstance video;
         private Color hexColor;
         private float slope;
         private float threshold;
@@ -40,7 +40,7 @@ namespace Albetia
 
             // Each copy gets its own controller pointing at the shared video instance.
             AlbetiaVideoController controller = go.AddComponent<AlbetiaVideoController>();
-            controller.Set(tex);
+            controller.Set(video);
 
             go.SetActive(true);
 
@@ -58,10 +58,10 @@ namespace Albetia
             GameObject go = AlbetiaHelper.GetPlane(false);
             go.name = "VideoVO_" + this.name + "_Cache";
             // Without a video the plane is still produced but has no video attached.
-            if (tex != null)
+            if (video != null)
             {
                 Debug.LogError("Video Object Attached!");
-                tex.AttachGreenVideo(go, hexColor, slope, threshold);
+                video.AttachGreenVideo(go, hexColor, slope, threshold);
             }
             else
             {
@@ -116,7 +116,7 @@ namespace Albetia
 
                                         // The file extension is passed along with the raw bytes so
                                         // the instance knows the format.
-                                        tex = AlbetiaVideoInstance.ConstructNewInstance(resf.Data, name, AlbetiaAPIHelper.GetAssetExtention(fileUrl).ToString(), delegate ()
+                                        video = AlbetiaVideoInstance.ConstructNewInstance(resf.Data, name, AlbetiaAPIHelper.GetAssetExtention(fileUrl).ToString(), delegate ()
                                         {
 
                                         });
