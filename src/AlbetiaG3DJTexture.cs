@@ -118,10 +118,10 @@ namespace Albetia
 		{
             isFetching = true;
 
-            AlbetiaHTTPManager.Instance.Request (new AlbetiaURL (relPath + WWW.EscapeURL (fileName).Replace ("+", "%20")), (HTTPResponse req, AlbetiaHTTPManager.RequestState stat) => {
+            AlbetiaHTTPManager.Instance.Request (new AlbetiaURL (relPath + WWW.EscapeURL (fileName).Replace ("+", "%20")), (HTTPResponse res, AlbetiaHTTPManager.RequestState stat) => {
                 // Image stays null until this callback runs; poll IsFetchDone before
                 // GenerateMaterial uses it.
-                img = req.DataAsTexture2D;
+                img = res.DataAsTexture2D;
                 isFetching = false;
                 },
                 (float prog) => {

@@ -124,7 +124,7 @@ namespace Albetia
                 // The download fills 0-50 of progress, e.g. 80 becomes 40, then jumps to 50 and
                 // finally to 100.
                 AlbetiaHTTPManager.Instance.Request(fileURL,
-                    delegate (BestHTTP.HTTPResponse req, AlbetiaHTTPManager.RequestState state)
+                    delegate (BestHTTP.HTTPResponse res, AlbetiaHTTPManager.RequestState state)
                     {
                         // progress 50%
                         progress(50.0f);
@@ -151,7 +151,7 @@ namespace Albetia
                         {
                             // we are doing this on another thread
                             // no direct unity methods allowed
-                            meshData.Parse(req.DataAsText, null);
+                            meshData.Parse(res.DataAsText, null);
                         },
                         delegate ()
                         {

@@ -63,9 +63,9 @@ namespace Albetia
             // The response state is not checked, so a failed download still finishes, with
             // whatever texture the response gives.
             AlbetiaHTTPManager.Instance.Request(new AlbetiaURL(thumbnailUrl),
-                delegate (BestHTTP.HTTPResponse req, AlbetiaHTTPManager.RequestState state)
+                delegate (BestHTTP.HTTPResponse res, AlbetiaHTTPManager.RequestState state)
                 {
-                    tex = req.DataAsTexture2D;
+                    tex = res.DataAsTexture2D;
                     GenerateLocalCache();
                     progress(100.0f);
                     finished(this);
