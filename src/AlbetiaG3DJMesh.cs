@@ -105,7 +105,7 @@ namespace Albetia
 		/// </summary>
 		public List<Mesh> GenerateMeshByID(string id)
 		{
-			AlbetiaG3DJMeshPart part = GetIndexByID(id);
+			AlbetiaG3DJMeshPart part = GetPartByID(id);
 
 			if (part == null)
 			{
@@ -239,7 +239,7 @@ namespace Albetia
 		/// <summary>
 		/// Linear search; the first part with a matching ID wins.
 		/// </summary>
-		private AlbetiaG3DJMeshPart GetIndexByID(string id)
+		private AlbetiaG3DJMeshPart GetPartByID(string id)
 		{
 			foreach (AlbetiaG3DJMeshPart mp in parts)
 			{
