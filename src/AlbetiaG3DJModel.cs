@@ -10,8 +10,8 @@ namespace Albetia
     public class AlbetiaG3DJModel : ThreadJob
     {
         #region PRIVATE_MEMBERS
-        private int minorID;
-        private int majorID;
+        private int minorVersion;
+        private int majorVersion;
         private string id;
         private string objName;
         private string path;
@@ -68,8 +68,8 @@ namespace Albetia
         private void ParseModel(AlbetiaJSON json)
         {
             // "version" lists the major number first, then the minor: [0, 1] is version 0.1.
-            majorID = json.GetNode("version").GetNode(0).GetInt(0);
-            minorID = json.GetNode("version").GetNode(1).GetInt(0);
+            majorVersion = json.GetNode("version").GetNode(0).GetInt(0);
+            minorVersion = json.GetNode("version").GetNode(1).GetInt(0);
             id = json.GetNode("id").GetString("NULL");
             int size = json.GetNode("meshes").Count();
             for (int i = 0; i < size; ++i)
@@ -104,19 +104,19 @@ namespace Albetia
             }
         }
 
-        public int MinorID
+        public int MinorVersion
         {
             get
             {
-                return minorID;
+                return minorVersion;
             }
         }
 
-        public int MajorID
+        public int MajorVersion
         {
             get
             {
-                return majorID;
+                return majorVersion;
             }
         }
 
