@@ -102,7 +102,7 @@ namespace Albetia
                 {
                     // Parsing completes through the callback, so finished runs only once the JSON
                     // is ready.
-                    AlbetiaJSON fetcher = new AlbetiaJSON(res.DataAsText, delegate (AlbetiaJSON finalJSON)
+                    new AlbetiaJSON(res.DataAsText, delegate (AlbetiaJSON finalJSON)
                     {
                         progress(100);
                         finished(finalJSON);

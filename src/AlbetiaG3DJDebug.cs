@@ -176,9 +176,7 @@ namespace Albetia
 
         private void AddLog(string debugInfo, DebugInfo.DebugType type)
         {
-            DebugInfo dbg = new DebugInfo (debugInfo, type);
-
-            debugs.Add (dbg);
+            debugs.Add (new DebugInfo (debugInfo, type));
         }
 
         /// <summary>

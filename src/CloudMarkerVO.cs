@@ -61,7 +61,7 @@ namespace Albetia
 				{
 					progress(75f);
 
-					AlbetiaJSON root = new AlbetiaJSON(resp.DataAsText, (fJson) => 
+					new AlbetiaJSON(resp.DataAsText, (fJson) => 
 					{					
 						// The status must equal "success" exactly, case included. Otherwise
 						// targetID, width and height keep their earlier values.
