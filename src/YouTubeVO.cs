@@ -38,7 +38,7 @@ namespace Albetia
 
         override public GameObject Spawn()
         {
-            GameObject go = GameObject.Instantiate(localCache) as GameObject;
+            GameObject go = GameObject.Instantiate(localCache);
             go.name = name;
 
             go.AddComponent<AlbetiaClickableObject>().SetAction(new OpenYoutubeAction(url));
@@ -63,9 +63,9 @@ namespace Albetia
             // The response state is not checked, so a failed download still finishes, with
             // whatever texture the response gives.
             AlbetiaHTTPManager.Instance.Request(new AlbetiaURL(thumbnailUrl),
-                delegate (BestHTTP.HTTPResponse req, AlbetiaHTTPManager.RequestState state)
+                delegate (BestHTTP.HTTPResponse res, AlbetiaHTTPManager.RequestState state)
                 {
-                    tex = req.DataAsTexture2D;
+                    tex = res.DataAsTexture2D;
                     GenerateLocalCache();
                     progress(100.0f);
                     finished(this);
