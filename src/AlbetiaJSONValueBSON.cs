@@ -21,7 +21,7 @@ namespace Albetia
 
         public override int GetInt()
         {
-            return ((BSONValue) _BNODE).int32Value;
+            return _BNODE.int32Value;
         }
 
         /// <summary>
@@ -29,55 +29,55 @@ namespace Albetia
         /// </summary>
         public override int GetInt(int defVal)
         {
-            return ((BSONValue) _BNODE).int32Value;
+            return _BNODE.int32Value;
         }
 
         public override string GetString()
         {
-            return ((BSONValue) _BNODE).stringValue;
+            return _BNODE.stringValue;
         }
 
         public override string GetString(string defVal)
         {
-            return ((BSONValue) _BNODE).stringValue;
+            return _BNODE.stringValue;
         }
 
         public override bool GetBool()
         {
-            return ((BSONValue) _BNODE).boolValue;
+            return _BNODE.boolValue;
         }
 
         public override bool GetBool(bool defVal)
         {
-            return ((BSONValue) _BNODE).boolValue;
+            return _BNODE.boolValue;
         }
 
         public override float GetFloat()
         {
             // BSON keeps numbers as doubles, so the value is narrowed to float; precision beyond
             // about seven significant digits is lost, e.g. 0.1234567891 becomes 0.1234568.
-            return (float) ((BSONValue) _BNODE).doubleValue;
+            return (float) _BNODE.doubleValue;
         }
 
         public override float GetFloat(float defVal)
         {
-            return (float) ((BSONValue) _BNODE).doubleValue;
+            return (float) _BNODE.doubleValue;
         }
 
         public override double GetDouble()
         {
-            return ((BSONValue) _BNODE).doubleValue;
+            return _BNODE.doubleValue;
         }
 
         public override double GetDouble(double defVal)
         {
-            return ((BSONValue) _BNODE).doubleValue;
+            return _BNODE.doubleValue;
         }
 
         public override int Count()
         {
             // Number of child entries of this node; the null node always reports 0.
-            return (int) _BNODE.Count;
+            return _BNODE.Count;
         }
 
         public override List<int> GetIntArray()
@@ -664,7 +664,7 @@ namespace Albetia
             }
 
             // The presence check reads the same _BNODE entry that is read below.
-            if (((BSONValue) _BNODE)[index].isNone)
+            if (_BNODE[index].isNone)
             {
                 AlbetiaJSONValue TMP_VAL = new BSONValueNull(null);
                 indexLookupTable.Add(index, TMP_VAL);
@@ -673,7 +673,7 @@ namespace Albetia
 
             // Only reached when the index check passed; the child is cached under its index so
             // later calls return this same wrapper.
-            AlbetiaJSONValue VALUE = new BSONValueFull((BSONObject) ((BSONValue) _BNODE)[index]);
+            AlbetiaJSONValue VALUE = new BSONValueFull((BSONObject) _BNODE[index]);
             indexLookupTable.Add(index, VALUE);
 
             return VALUE;
