@@ -123,7 +123,7 @@ public class MailSender : MonoBehaviour
 
         SmtpClient client = new SmtpClient("smtp.gmail.com");
         client.Port = 587;
-        client.Credentials = (System.Net.ICredentialsByHost)new NetworkCredential(senderMailAddress, senderMailPassword);
+        client.Credentials = new NetworkCredential(senderMailAddress, senderMailPassword);
         client.EnableSsl = true;
 
         // This sets a process-wide callback that applies to every later TLS connection made

@@ -70,7 +70,7 @@ namespace Albetia
             {
                 // A video completes only when the instance reports through OnVideoComplete, not
                 // when its bytes arrive.
-                movie = AlbetiaVideoInstance.ConstructNewInstance (data.Bytes, ObjectTitle, AlbetiaAPIHelper.GetAssetExtention(url).ToString(), OnVideoComplete);
+                movie = AlbetiaVideoInstance.ConstructNewInstance (data.Bytes, ObjectTitle, AlbetiaAPIHelper.GetAssetExtention(url), OnVideoComplete);
             }
             else 
             {
