@@ -24,8 +24,7 @@ namespace Albetia
                 return new AlbetiaURL(APIEndpointType.Undefined.ToString());
             }
 
-            AlbetiaURL url = new AlbetiaURL(CMSApplication.Instance.baseApiURL + "/api/" + type.ToString() + "/" + databaseID);
-            return url;
+            return new AlbetiaURL(CMSApplication.Instance.baseApiURL + "/api/" + type.ToString() + "/" + databaseID);
         }
 
         /// <summary>

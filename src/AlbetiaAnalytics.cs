@@ -13,8 +13,7 @@ namespace Albetia
             get
             {
                 // The instance comes from InstancePool, so callers share one analytics object.
-                AlbetiaAnalytics instance = InstancePool.Get<AlbetiaAnalytics>();
-                return instance;
+                return InstancePool.Get<AlbetiaAnalytics>();
             }
         }
 

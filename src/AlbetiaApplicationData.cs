@@ -380,9 +380,7 @@ namespace Albetia
 
             // Throws InvalidCastException if the stored value is not a string; a null result
             // leaves the cache empty.
-            string data = (string)obj;
-
-            appRawData = data;
+            appRawData = (string)obj;
         }
     }
 }

@@ -767,8 +767,7 @@ namespace Albetia
 
         public override List<int> GetIntArray()
         {
-            List<int> BLANK = new List<int>();
-            return BLANK;
+            return new List<int>();
         }
 
         public override void FillIntArray(List<int> list)
@@ -784,8 +783,7 @@ namespace Albetia
 
         public override List<string> GetStringArray()
         {
-            List<string> BLANK = new List<string>();
-            return BLANK;
+            return new List<string>();
         }
 
         public override void FillStringArray(List<string> list)
@@ -798,8 +796,7 @@ namespace Albetia
 
         public override List<bool> GetBoolArray()
         {
-            List<bool> BLANK = new List<bool>();
-            return BLANK;
+            return new List<bool>();
         }
 
         public override void FillBoolArray(List<bool> list)
@@ -812,8 +809,7 @@ namespace Albetia
 
         public override List<float> GetFloatArray()
         {
-            List<float> BLANK = new List<float>();
-            return BLANK;
+            return new List<float>();
         }
 
         public override void FillFloatArray(List<float> list)
@@ -826,8 +822,7 @@ namespace Albetia
 
         public override List<double> GetDoubleArray()
         {
-            List<double> BLANK = new List<double>();
-            return BLANK;
+            return new List<double>();
         }
 
         public override void FillDoubleArray(List<double> list)

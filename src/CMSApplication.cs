@@ -146,9 +146,7 @@ public class CMSApplication : MonoBehaviour
 	{
 		get
 		{
-			AlbetiaURL URL = AlbetiaAPIHelper.GetAPIURL(APIEndpointType.Application, projectID);
-
-			return URL;
+			return AlbetiaAPIHelper.GetAPIURL(APIEndpointType.Application, projectID);
 		}
 	}
 

@@ -55,8 +55,7 @@ public class MailSender : MonoBehaviour
 
         public void AddAttachment(string fileName)
         {
-            Attachment attachedFile = new Attachment(fileName);
-            attachments.Add(attachedFile);
+            attachments.Add(new Attachment(fileName));
         }
 
         public void AddReceiver(string receiverMailAddress)

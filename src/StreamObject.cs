@@ -59,8 +59,7 @@ namespace Albetia
 
         public virtual GameObject SpawnVisual()
         {
-            GameObject obj = new GameObject ("NVA:" + databaseID);
-            return obj;
+            return new GameObject ("NVA:" + databaseID);
         }
 
         public void SetData(AlbetiaJSON json)
