@@ -89,9 +89,9 @@ namespace Albetia
                             if (json.Current.IsNullNode())
                                 throw new FormatException("The project list is not JSON.");
 
-                            // The count is read once into projID, so the loop bound is fixed
+                            // The count is read once into projectCount, so the loop bound is fixed
                             // before any node is read.
-                            for (int projID = json.Current.Count(), j = 0; j < projID; ++j)
+                            for (int projectCount = json.Current.Count(), j = 0; j < projectCount; ++j)
                             {
                                 ProjectData data = new ProjectData();
                                 data.name = json.Current.GetNode(j).GetNode("Title").GetString();
