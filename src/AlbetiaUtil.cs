@@ -335,9 +335,9 @@ public class ProgressIndicator3D : MonoBehaviour {
     /// Expects a percentage from 0 to 100, not 0–1. Example: 45.6 shows "46%" and sets fillAmount
     /// to 0.456.
     /// </summary>
-    public void UpdateProgress(float normalizedProgress)
+    public void UpdateProgress(float percentage)
     {
-        progressText.text = Mathf.Round(normalizedProgress) + "%";
-        progressCircle.fillAmount = normalizedProgress / 100.0f;
+        progressText.text = Mathf.Round(percentage) + "%";
+        progressCircle.fillAmount = percentage / 100.0f;
     }
 }
