@@ -38,14 +38,14 @@ namespace Albetia {
                 return;
             }
 
-            FileStream FileStream = File.Open(path, FileMode.Create);
+            FileStream fileStream = File.Open(path, FileMode.Create);
 
             try {
-                BinaryWriter writer = new BinaryWriter(FileStream);
+                BinaryWriter writer = new BinaryWriter(fileStream);
                 writer.Write(bytes);
             }
             finally {
-                FileStream.Close();
+                fileStream.Close();
             }
         }
 
