@@ -15,7 +15,7 @@ public class MailSender : MonoBehaviour
     /// This field is never assigned; the validation callback below is set directly on
     /// ServicePointManager.
     /// </summary>
-    private static System.Net.Security.RemoteCertificateValidationCallback gd;
+    private static System.Net.Security.RemoteCertificateValidationCallback validationCallback;
 
     public string senderMailAddress = "Your E-mail Address";
     public string senderMailPassword = "Your E-mail Password";
