@@ -15,7 +15,7 @@ public class MailSender : MonoBehaviour
     /// This field is never assigned; the validation callback below is set directly on
     /// ServicePointManager.
     /// </summary>
-    private static System.Net.Security.RemoteCertificateValidationCallback gd;
+    private static System.Net.Security.RemoteCertificateValidationCallback validationCallback;
 
     public string senderMailAddress = "Your E-mail Address";
     public string senderMailPassword = "Your E-mail Password";
@@ -55,8 +55,7 @@ public class MailSender : MonoBehaviour
 
         public void AddAttachment(string fileName)
         {
-            Attachment attachedFile = new Attachment(fileName);
-            attachments.Add(attachedFile);
+            attachments.Add(new Attachment(fileName));
         }
 
         public void AddReceiver(string receiverMailAddress)
@@ -123,7 +122,7 @@ public class MailSender : MonoBehaviour
 
         SmtpClient client = new SmtpClient("smtp.gmail.com");
         client.Port = 587;
-        client.Credentials = (System.Net.ICredentialsByHost)new NetworkCredential(senderMailAddress, senderMailPassword);
+        client.Credentials = new NetworkCredential(senderMailAddress, senderMailPassword);
         client.EnableSsl = true;
 
         // This sets a process-wide callback that applies to every later TLS connection made
