@@ -171,16 +171,16 @@ namespace Albetia
                 ShiftElements();
             }
 
-            StringBuilder bobert = new StringBuilder();
-            bobert.Append("Bag Size: " + arraySize + " Elements: " + elementCount + " Data: [");
+            StringBuilder builder = new StringBuilder();
+            builder.Append("Bag Size: " + arraySize + " Elements: " + elementCount + " Data: [");
 
             for (int i = 0; i < elementCount; ++i)
             {
-                bobert.Append(_ARRAY[i] + ",");
+                builder.Append(_ARRAY[i] + ",");
             }
 
-            bobert.Append("]");
-            return bobert.ToString();
+            builder.Append("]");
+            return builder.ToString();
         }
     }
 }
