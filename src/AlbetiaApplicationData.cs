@@ -98,9 +98,9 @@ namespace Albetia
                     idCallbacks [type].Add (databaseID, loaded);
                 }
             } else {
-                Dictionary<int, OnStreamLoaded> dataverse = new Dictionary<int, OnStreamLoaded> ();
-                dataverse.Add (databaseID, loaded);
-                idCallbacks.Add (type, dataverse);
+                Dictionary<int, OnStreamLoaded> callbacksByID = new Dictionary<int, OnStreamLoaded> ();
+                callbacksByID.Add (databaseID, loaded);
+                idCallbacks.Add (type, callbacksByID);
             }
         }
 
