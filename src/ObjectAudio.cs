@@ -45,7 +45,7 @@ namespace Albetia
 			if (IsComplete)
 			{
 				GameObject spawn = new GameObject(ObjectTitle);
-				spawn.AddComponent<AlbetiaaudController>().Set(aud);
+				spawn.AddComponent<AlbetiaAudioController>().Set(aud);
 				return spawn;
 			}
 
@@ -59,10 +59,10 @@ namespace Albetia
 		}
 	}
 
-    public class AlbetiaaudController : AlbetiaObjectController
+    public class AlbetiaAudioController : AlbetiaObjectController
     {
         private AlbetiaAudioInstance aud;
-        public AlbetiaaudController()
+        public AlbetiaAudioController()
         { }
         /// <summary>
         /// Starts playback right away when the controller was already flagged to play before the

@@ -167,7 +167,7 @@ namespace Albetia.Tests
 			Assert.Equal(0.5f, spawned[3].GetComponent<Renderer>().sharedMaterial.GetFloat(AlbetiaVideoInstance.SLOPE_KEY));
 			Assert.Equal(3, spawned[4].GetComponent<Renderer>().sharedMaterial.mainTexture.width);
 			Assert.NotNull(spawned[4].GetComponent<AlbetiaClickableObject>());
-			Assert.NotNull(spawned[5].GetComponent<AlbetiaaudController>());
+			Assert.NotNull(spawned[5].GetComponent<AlbetiaAudioController>());
 			Assert.True(UnityEngine.Object.FindObjectOfType<AlbetiaAudioInstance>().GetComponent<AudioSource>().isPlaying);
 			Assert.Equal("Widget:hello", spawned[6].name);
 			Assert.Equal("NVA:308", spawned[7].name);

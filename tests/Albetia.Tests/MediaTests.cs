@@ -221,7 +221,7 @@ namespace Albetia.Tests
 			WriteAudio(1051, 2051, "Tune1051", 2.0f);
 			AlbetiaAudioInstance audio = LoadAudio(1051);
 			AudioSource speaker = audio.GetComponent<AudioSource>();
-			AlbetiaaudController controller = UnityEngine.Object.FindObjectOfType<AlbetiaaudController>();
+			AlbetiaAudioController controller = UnityEngine.Object.FindObjectOfType<AlbetiaAudioController>();
 			Assert.Equal(2.0f, speaker.clip.length);
 			Assert.True(speaker.isPlaying);
 
