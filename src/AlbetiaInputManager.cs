@@ -15,12 +15,12 @@ namespace Albetia
     public class AlbetiaInputManager : MonoBehaviour
     {
         /// <summary>
-        /// je is passed to InstancePool.Get and subscribes this component to
+        /// registerSchemeCallbacks is passed to InstancePool.Get and subscribes this component to
         /// OnEnableCloudAugmentation for the document size and to OnTap for taps. Until a size
         /// message arrives, documentSize is (0,0) and ConvertCoordinates divides by zero. A tap at
         /// 0 then gives NaN, and any other tap gives an infinite coordinate.
         /// </summary>
-        private static Action<AlbetiaInputManager> je = (AlbetiaInputManager obj) =>
+        private static Action<AlbetiaInputManager> registerSchemeCallbacks = (AlbetiaInputManager obj) =>
             {
                 // Register the OnDocumentSize and Tap for Template
                 UnityJSComm.Instance.AddSchemeCallback(UnityJSComm.Schemes.OnEnableCloudAugmentation, (AlbetiaJSON dat) =>
@@ -52,7 +52,7 @@ namespace Albetia
                     });
             };
         // Singleton Pattern
-        public static AlbetiaInputManager Instance { get { return InstancePool.Get(je); } }
+        public static AlbetiaInputManager Instance { get { return InstancePool.Get(registerSchemeCallbacks); } }
 
         /** 
          * Touch Related
