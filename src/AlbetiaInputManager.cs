@@ -215,12 +215,10 @@ namespace Albetia
             float inputy = convertedCoords.y;
 
             // x = pos*screen_size/doc_size on each axis (both ranges start at 0)
-            float posX = ((float)inputx) * vuforiaScreenRange.x / documentScreenRange.x;
-            float posY = ((float)inputy) * vuforiaScreenRange.y / documentScreenRange.y;
+            float posX = inputx * vuforiaScreenRange.x / documentScreenRange.x;
+            float posY = inputy * vuforiaScreenRange.y / documentScreenRange.y;
 
-            Vector2 result = new Vector2(posX, posY);
-
-            return result;
+            return new Vector2(posX, posY);
         }
 
         public void ResetInputState()
