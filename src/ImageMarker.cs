@@ -51,8 +51,8 @@ namespace Albetia
 				}
 
 				// CreateOrFind builds the header's Parent and registers it with the cloud augmentation.
-				TriggerHeader header1 = TriggerHeader.CreateOrFind (DatabaseID, data.Record.TargetID, data.Record.Width, data.Record.Height);
-				triggerHeader = header1.gameObject;
+				TriggerHeader targetHeader = TriggerHeader.CreateOrFind (DatabaseID, data.Record.TargetID, data.Record.Width, data.Record.Height);
+				triggerHeader = targetHeader.gameObject;
 			}
 
 			return triggerHeader;

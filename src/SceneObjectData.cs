@@ -151,8 +151,8 @@ namespace Albetia
             obj.transform.localRotation = this.Rotation;
             obj.transform.localScale = this.Scale;
 
-            ObjectActionController n1 = obj.AddComponent<ObjectActionController>();
-            n1.Setup(actionJSON);
+            ObjectActionController controller = obj.AddComponent<ObjectActionController>();
+            controller.Setup(actionJSON);
 
             // an object the CMS marks hidden waits for the page to enable it
             obj.SetActive(display != DisplayType.hidden);
