@@ -57,7 +57,7 @@ namespace Albetia
 		public void Refresh()
 		{
 			var aug = GameObject.FindObjectsOfType<AlbetiaAugmentationController> ();
-			var img = GameObject.FindObjectsOfType<AlbetiaGeolocationManager> ();
+			var mgr = GameObject.FindObjectsOfType<AlbetiaGeolocationManager> ();
 			var loc = GameObject.FindObjectsOfType<GeoLocation> ();
 			var cam = GameObject.FindObjectsOfType<MoveWithCompass> ();
 
@@ -75,18 +75,18 @@ namespace Albetia
 				controller = aug [0];
 			}
 
-			if (img == null || img.Length == 0)
+			if (mgr == null || mgr.Length == 0)
 			{
 				Debug.LogWarning ("WARNING::GeolocationSetupData::Refresh - No AlbetiaGeolocationManager Found. Suggest use Setup().");
 			}
 			else
-			if (img.Length > 1)
+			if (mgr.Length > 1)
 			{
 				Debug.LogWarning ("WARNING::GeolocationSetupData::Refresh - Duplicate AlbetiaGeolocationManager Found. Suggest use Setup().");
 			}
 			else
 			{
-				manager = img [0];
+				manager = mgr [0];
 			}
 
 			if (loc == null || loc.Length == 0)
@@ -132,7 +132,7 @@ namespace Albetia
 		public void SilentRefresh()
 		{
 			var aug = GameObject.FindObjectsOfType<AlbetiaAugmentationController> ();
-			var img = GameObject.FindObjectsOfType<AlbetiaGeolocationManager> ();
+			var mgr = GameObject.FindObjectsOfType<AlbetiaGeolocationManager> ();
 			var loc = GameObject.FindObjectsOfType<GeoLocation> ();
 			var cam = GameObject.FindObjectsOfType<MoveWithCompass> ();
 
@@ -141,9 +141,9 @@ namespace Albetia
 				controller = aug [0];
 			}
 
-			if (img != null && img.Length == 1)
+			if (mgr != null && mgr.Length == 1)
 			{
-				manager = img [0];
+				manager = mgr [0];
 			}
 
 			if (loc != null && loc.Length == 1)
@@ -174,14 +174,14 @@ namespace Albetia
 				controller = null;
 			}
 
-			var img = GameObject.FindObjectsOfType<AlbetiaGeolocationManager> ();
+			var mgr = GameObject.FindObjectsOfType<AlbetiaGeolocationManager> ();
 			var loc = GameObject.FindObjectsOfType<GeoLocation> ();
 			var cam = GameObject.FindObjectsOfType<MoveWithCompass> ();
 			var aug = GameObject.FindObjectsOfType<AlbetiaAugmentationController> ();
 
-			if (img != null)
+			if (mgr != null)
 			{
-				foreach (var obj in img)
+				foreach (var obj in mgr)
 				{
 					if (obj != null && obj.gameObject != null)
 					{
