@@ -247,8 +247,7 @@ namespace Albetia
             {
                 // Equivalent to ActiveAugmentations.Count > 0; that property already filtered
                 // nulls and inactive entries.
-                List<AlbetiaAugmentation> action = ActiveAugmentations;
-                foreach (AlbetiaAugmentation aug in action)
+                foreach (AlbetiaAugmentation aug in ActiveAugmentations)
                 {
                     if (aug != null)
                     {
