@@ -81,10 +81,10 @@ namespace Albetia
 
                 // Image triggers are found or created at once, so the scene can attach without a
                 // request.
-                TriggerHeader t = TriggerHeader.CreateOrFind(triggerID, triggerTargetID, width, height);
+                TriggerHeader header = TriggerHeader.CreateOrFind(triggerID, triggerTargetID, width, height);
 
                 // attach scene to this trigger
-                t.Attach(sceneObject);
+                header.Attach(sceneObject);
 
                 // toggle visibility
                 SetManualEnable();
