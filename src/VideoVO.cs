@@ -116,7 +116,7 @@ namespace Albetia
 
                                         // The file extension is passed along with the raw bytes so
                                         // the instance knows the format.
-                                        video = AlbetiaVideoInstance.ConstructNewInstance(resf.Data, name, AlbetiaAPIHelper.GetAssetExtention(fileUrl).ToString(), delegate ()
+                                        video = AlbetiaVideoInstance.ConstructNewInstance(resf.Data, name, AlbetiaAPIHelper.GetAssetExtention(fileUrl), delegate ()
                                         {
 
                                         });
