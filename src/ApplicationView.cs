@@ -71,7 +71,7 @@ namespace Albetia
 
                 // One request per server runs at once; doneCount is shared by every callback, so
                 // the list is built only after every server has answered, successfully or not.
-                AlbetiaHTTPManager.Instance.Request(new AlbetiaURL(serverEndpoints[serverID] + "/api/Application"), (HTTPResponse req, AlbetiaHTTPManager.RequestState state) =>
+                AlbetiaHTTPManager.Instance.Request(new AlbetiaURL(serverEndpoints[serverID] + "/api/Application"), (HTTPResponse res, AlbetiaHTTPManager.RequestState state) =>
                 {
                     if (state == AlbetiaHTTPManager.RequestState.SUCCESS)
                     {
@@ -82,7 +82,7 @@ namespace Albetia
                         // safe attempt to load the data as we dont know if the URL will be weird
                         try
                         {
-                            AlbetiaJSON json = new AlbetiaJSON(req.DataAsText);
+                            AlbetiaJSON json = new AlbetiaJSON(res.DataAsText);
 
                             // AlbetiaJSON gives a null node for text it cannot parse instead of
                             // throwing, so that case goes to the error entry below by hand.
