@@ -162,13 +162,13 @@ namespace Albetia
                 return 1.0f;
             }
 
-            float count = 0.0f;
+            float totalProgress = 0.0f;
 
             for (int i = 0; i < length; i++) {
-                count += downloadTrackers [i].Progress;
+                totalProgress += downloadTrackers [i].Progress;
             }
 
-            return count / length;
+            return totalProgress / length;
         }
 
     }
