@@ -147,7 +147,7 @@ namespace Albetia {
                 isFetching = true;
 
                 // Get the Scenes for the project
-                AlbetiaHTTPManager.Instance.Request(url, (BestHTTP.HTTPResponse request, AlbetiaHTTPManager.RequestState status) => {
+                AlbetiaHTTPManager.Instance.Request(url, (BestHTTP.HTTPResponse res, AlbetiaHTTPManager.RequestState status) => {
                     // There was an error processing
                     if (status != AlbetiaHTTPManager.RequestState.SUCCESS) {
                         // On failure the known scenes stay untouched, and clearing isFetching lets
@@ -162,7 +162,7 @@ namespace Albetia {
                     AlbetiaMessageNotification.Instance.SendNotification(AlbetiaMessageNotification.NotificationType.HIDE, AlbetiaMessageNotification.NotificationCategory.CONNECTION, null);
 
                     // got the JSON
-                    AlbetiaJSON json = new AlbetiaJSON(request.DataAsText, (AlbetiaJSON finalJSON) => {
+                    AlbetiaJSON json = new AlbetiaJSON(res.DataAsText, (AlbetiaJSON finalJSON) => {
                         // The response is a top-level array with one element per scene.
                         int size = finalJSON.Current.Count();
 

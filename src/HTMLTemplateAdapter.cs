@@ -33,17 +33,17 @@ namespace Albetia
             AlbetiaCustomEventExecutor customEventExecutor = AlbetiaCustomEventExecutor.Instance;
 
             // send GET request to get application ID
-            AlbetiaHTTPManager.Instance.Request(AlbetiaAPIHelper.GetAPIURL(APIEndpointType.Application, CMSApplication.Instance.projectID), delegate (HTTPResponse request, AlbetiaHTTPManager.RequestState status)
+            AlbetiaHTTPManager.Instance.Request(AlbetiaAPIHelper.GetAPIURL(APIEndpointType.Application, CMSApplication.Instance.projectID), delegate (HTTPResponse res, AlbetiaHTTPManager.RequestState status)
             {
                 // A request that got no answer, or an error other than the 404 read below, shows a
                 // connection error, and fetching stays blocked.
-                if (status == AlbetiaHTTPManager.RequestState.FAILED && request.StatusCode != 404)
+                if (status == AlbetiaHTTPManager.RequestState.FAILED && res.StatusCode != 404)
                 {
                     AlbetiaMessageNotification.Instance.SendNotification(AlbetiaMessageNotification.NotificationType.ERROR, AlbetiaMessageNotification.NotificationCategory.CONNECTION, "Failed to load the app. Please check your internet connection and retry.");
                     return;
                 }
 
-                AlbetiaJSON appIDFetcher = new AlbetiaJSON(request.DataAsText, delegate (AlbetiaJSON finishedJSON)
+                AlbetiaJSON appIDFetcher = new AlbetiaJSON(res.DataAsText, delegate (AlbetiaJSON finishedJSON)
                 {
                     // A missing ID or a 404 code stops here with an error notification, and
                     // fetching stays blocked.
@@ -55,7 +55,7 @@ namespace Albetia
 
                     // Only a response whose header reads exactly "2.0" continues. A missing header
                     // is treated like any other version.
-                    if(!request.Headers.ContainsKey("cms-api-version") || request.Headers["cms-api-version"][0].CompareTo("2.0") != 0)
+                    if(!res.Headers.ContainsKey("cms-api-version") || res.Headers["cms-api-version"][0].CompareTo("2.0") != 0)
                     {
                         AlbetiaMessageNotification.Instance.SendNotification(AlbetiaMessageNotification.NotificationType.ERROR, AlbetiaMessageNotification.NotificationCategory.CLOUD, "An updated version of this app is available. Please update via the app store.");
                         return;
