@@ -7,27 +7,27 @@ namespace Albetia
     [Serializable]
     public class PlayVideoAction : AlbetiaClickableAction
     {
-        private AlbetiaVideoInstance tex = null;
+        private AlbetiaVideoInstance video = null;
 
         /// <summary>
-        /// A null video leaves tex unset, and PerformAction then does nothing.
+        /// A null video leaves video unset, and PerformAction then does nothing.
         /// </summary>
-        public PlayVideoAction(AlbetiaVideoInstance r_tex)
+        public PlayVideoAction(AlbetiaVideoInstance r_video)
         {
-            if (r_tex == null)
+            if (r_video == null)
             {
                 return;
             }
 
-            tex = r_tex;
+            video = r_video;
         }
 
         public override void PerformAction()
         {
-            if (tex != null)
+            if (video != null)
             {
                 // Playback always starts from time 0.
-                tex.Play(0f);
+                video.Play(0f);
             }
         }
     }
