@@ -118,25 +118,25 @@ namespace Albetia
 
             // Matching is exact and case-sensitive against the enum names; an unknown value leaves
             // the loaded state.
-            string animStart = json.GetNode ("PlayState").GetString ("NULL");
+            string playStateVal = json.GetNode ("PlayState").GetString ("NULL");
 
-            if (animStart.CompareTo (PlayState.loaded.ToString ()) == 0) 
+            if (playStateVal.CompareTo (PlayState.loaded.ToString ()) == 0) 
             {
                 state = PlayState.loaded;
             }
 
-            if (animStart.CompareTo (PlayState.paused.ToString ()) == 0) 
+            if (playStateVal.CompareTo (PlayState.paused.ToString ()) == 0) 
             {
                 state = PlayState.paused;
             }
 
-            if (animStart.CompareTo (PlayState.loop.ToString ()) == 0) 
+            if (playStateVal.CompareTo (PlayState.loop.ToString ()) == 0) 
             {
                 state = PlayState.loop;
             }
         }
 
-        public PlayState AnimStartState { get { return state; } }
+        public PlayState AnimPlayState { get { return state; } }
         public float Delay { get { return startDelay; } }
     }
 
