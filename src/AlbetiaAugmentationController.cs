@@ -565,9 +565,9 @@ namespace Albetia
 
                 if (cloudAugmentation != null)
                 {
-                    List<AlbetiaAugmentation> linear = cloudAugmentation.ActiveAugmentations;
+                    List<AlbetiaAugmentation> active = cloudAugmentation.ActiveAugmentations;
 
-                    foreach (AlbetiaAugmentation aug in linear)
+                    foreach (AlbetiaAugmentation aug in active)
                     {
                         AugmentationInfo augInfo = new AugmentationInfo(AugmentationInfo.AugmentationType.ImageTarget, aug.Augmentation, aug.Name);
                         info.Add(augInfo);
@@ -576,9 +576,9 @@ namespace Albetia
 
                 if (geolocationAugmentation != null)
                 {
-                    List<AlbetiaAugmentation> linear = geolocationAugmentation.ActiveAugmentations;
+                    List<AlbetiaAugmentation> active = geolocationAugmentation.ActiveAugmentations;
 
-                    foreach (AlbetiaAugmentation aug in linear)
+                    foreach (AlbetiaAugmentation aug in active)
                     {
                         AugmentationInfo augInfo = new AugmentationInfo(AugmentationInfo.AugmentationType.Geolocation, aug.Augmentation, aug.Name);
                         info.Add(augInfo);
@@ -587,9 +587,9 @@ namespace Albetia
 
                 if (beaconAugmentation != null)
                 {
-                    List<AlbetiaAugmentation> linear = beaconAugmentation.ActiveAugmentations;
+                    List<AlbetiaAugmentation> active = beaconAugmentation.ActiveAugmentations;
 
-                    foreach (AlbetiaAugmentation aug in linear)
+                    foreach (AlbetiaAugmentation aug in active)
                     {
                         AugmentationInfo augInfo = new AugmentationInfo(AugmentationInfo.AugmentationType.Beacon, aug.Augmentation, aug.Name);
                         info.Add(augInfo);
