@@ -92,10 +92,10 @@ namespace Albetia
 		/// of raw information
 		/// </summary>
 		/// <returns><c>true</c>, if cache was checked, <c>false</c> otherwise.</returns>
-		/// <param name="queue">Queue.</param>
-		private bool CheckCache(AlbetiaWWWQueueValue queue)
+		/// <param name="queueValue">Queue value.</param>
+		private bool CheckCache(AlbetiaWWWQueueValue queueValue)
 		{
-			return this.CheckCache(queue.Tracker.URL, queue.TaskType, queue.Callback);
+			return this.CheckCache(queueValue.Tracker.URL, queueValue.TaskType, queueValue.Callback);
 		}
 
 		/// <summary>
