@@ -154,7 +154,7 @@ namespace Albetia
 		/// </summary>
 		/// <param name="type">Type.</param>
 		/// <param name="databaseID">Database I.</param>
-		/// <param name="callback">Callback.</param>
+		/// <param name="task">Task.</param>
 		public AlbetiaDownloadTracker FetchAPI(APIEndpointType type, int databaseID, TaskType task)
 		{
 			AlbetiaURL request = AlbetiaAPIHelper.GetAPIURL(type, databaseID);
