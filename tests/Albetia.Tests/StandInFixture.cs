@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Net;
 using System.Net.Sockets;
@@ -23,6 +24,17 @@ namespace Albetia.Tests
 			DataPath = Path.Combine(Path.GetTempPath(), "albetia-test-" + Guid.NewGuid().ToString("N"));
 			Directory.CreateDirectory(DataPath);
 			Engine.PersistentDataPath = DataPath;
+		}
+
+		/// <summary>
+		/// A scene root, kept inactive in the list until the scene wakes it.
+		/// </summary>
+		protected static GameObject Inactive(string name, List<GameObject> scene)
+		{
+			GameObject go = new GameObject(name);
+			go.SetActive(false);
+			scene.Add(go);
+			return go;
 		}
 
 		/// <summary>

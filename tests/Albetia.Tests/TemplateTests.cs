@@ -430,37 +430,37 @@ namespace Albetia.Tests
 			Scene s = new Scene();
 			List<GameObject> roots = new List<GameObject>();
 
-			s.App = Root("AlbetiaApplication", roots).AddComponent<CMSApplication>();
+			s.App = Inactive("AlbetiaApplication", roots).AddComponent<CMSApplication>();
 			s.App.autobuild = false;
 			s.App.performCaching = false;
 			s.App.isThreaded = true;
 
-			AlbetiaHTTPManager http = Root("AlbetiaHTTPManager", roots).AddComponent<AlbetiaHTTPManager>();
+			AlbetiaHTTPManager http = Inactive("AlbetiaHTTPManager", roots).AddComponent<AlbetiaHTTPManager>();
 			http.pingURL = baseApiURL + "/";
 
-			GameObject canvas = Root("Canvas", roots);
+			GameObject canvas = Inactive("Canvas", roots);
 			canvas.AddComponent<Canvas>();
 			s.LoadingScreen = Child(canvas, "LoadingScreen");
-			s.Adapter = Root("AlbetiaAdapter", roots).AddComponent<HTMLTemplateAdapter>();
+			s.Adapter = Inactive("AlbetiaAdapter", roots).AddComponent<HTMLTemplateAdapter>();
 			s.Adapter.loadingScreen = s.LoadingScreen;
 			s.Adapter.forceHideTemplate = forceHideTemplate;
 
-			GameObject arCamera = Root("AlbetiaARCamera", roots);
+			GameObject arCamera = Inactive("AlbetiaARCamera", roots);
 			arCamera.transform.localPosition = new Vector3(0, 1, 0);
 			arCamera.transform.localRotation = Quaternion.Euler(90, 0, 0);
 			arCamera.AddComponent<Camera>();
 			VuforiaBehaviour vuforia = arCamera.AddComponent<VuforiaBehaviour>();
 
-			AlbetiaAugmentationController controller = Root("AlbetiaAugmentationController", roots).AddComponent<AlbetiaAugmentationController>();
+			AlbetiaAugmentationController controller = Inactive("AlbetiaAugmentationController", roots).AddComponent<AlbetiaAugmentationController>();
 			controller.singleAugmentationOnly = true;
-			s.Cloud = Root("AlbetiaCloudAugmentation", roots).AddComponent<AlbetiaImageTargetManager>();
+			s.Cloud = Inactive("AlbetiaCloudAugmentation", roots).AddComponent<AlbetiaImageTargetManager>();
 			s.Cloud.arBehave = vuforia;
 			controller.cloudAugmentation = s.Cloud;
-			GameObject reco = Root("AlbetiaCloudRecognition", roots);
+			GameObject reco = Inactive("AlbetiaCloudRecognition", roots);
 			s.Reco = reco.AddComponent<CloudRecoBehaviour>();
 			reco.AddComponent<AlbetiaVuforiaCloudHandler>().manager = s.Cloud;
 
-			GameObject quiz = Root("QuizTemplate", roots);
+			GameObject quiz = Inactive("QuizTemplate", roots);
 			s.Quiz = quiz.AddComponent<TemplateQuestionListener>();
 			GameObject panel = Child(quiz, "Panel", false);
 			s.Quiz.parent = panel;
@@ -496,14 +496,6 @@ namespace Albetia.Tests
 			text.gameObject.AddComponent<BoxCollider>().size = new Vector3(0.18f, 0.05f, 0.1f);
 			text.gameObject.AddComponent<QuasatroTouchable>();
 			return text;
-		}
-
-		private static GameObject Root(string name, List<GameObject> roots)
-		{
-			GameObject go = new GameObject(name);
-			go.SetActive(false);
-			roots.Add(go);
-			return go;
 		}
 
 		private static GameObject Child(GameObject parent, string name, bool active = true)

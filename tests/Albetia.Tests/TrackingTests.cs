@@ -408,14 +408,6 @@ namespace Albetia.Tests
 			return listener;
 		}
 
-		private static GameObject Inactive(string name, List<GameObject> scene)
-		{
-			GameObject go = new GameObject(name);
-			go.SetActive(false);
-			scene.Add(go);
-			return go;
-		}
-
 		/// <summary>An asset the inspector points at: not shown in the scene.</summary>
 		private static GameObject Prefab(string name)
 		{
